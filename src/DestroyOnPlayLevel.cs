@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class DestroyOnPlayLevel : MonoBehaviour {
+
+    void OnLevelWasLoaded(int level)
+    {
+        // Scenes 2 and 3 remove this object; other loads keep it.
+        if( level == 3 ||
+            level == 2 ){
+
+            Destroy( gameObject );
+        }
+    }
+
+}
