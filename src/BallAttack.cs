@@ -257,7 +257,7 @@ public class BallAttack : MonoBehaviour {
         // IDs are issued once per ball: left-side balls take odd numbers (1, 3, 5...), right-side
         // balls even numbers (0, 2, 4...), so the two sides never share an ID.
         if(ballID == -1) {
-            if (owner.stand == Stand.LEFT)
+            if (owner.stand == PlayerInfo.PlayerStand.LEFT_SIDE)
             {
                 ballID = 1 + ballIDSeedLeft * 2;
                 ballIDSeedLeft++;

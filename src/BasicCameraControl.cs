@@ -18,7 +18,7 @@ public class BasicCameraControl : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		myInput = InputManager.instance;
+		myInput = (GestureInput)InputManager.instance;
 	}
 
 	// Update is called once per frame

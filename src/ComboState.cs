@@ -635,7 +635,7 @@ public class ComboState : MonoBehaviour {
 
 		// The right camera is used only for the right-hand player when one is set; otherwise both
 		// sides share stateCameraView.
-		if(player.stand == PlayerInfo.Stand.LEFT || stateRightCameraView == null) {
+		if(player.stand == PlayerInfo.PlayerStand.LEFT_SIDE || stateRightCameraView == null) {
 			cameraView = stateCameraView;
 		} else {
 			cameraView = stateRightCameraView;
@@ -661,7 +661,7 @@ public class ComboState : MonoBehaviour {
 					}
 					break;
 				case ViewState.SHOW_USER_SIDE_ONLY:
-					if(gameManager.localPlayerSide == GameManager.PlayerSide.LEFT) {
+					if(gameManager.localPlayerSide == PlayerInfo.PlayerStand.LEFT_SIDE) {
 						if(player.isLocalUser) {
 							CameraManager.instance.SetSplit(SplitViewControl.SplitState.SHOW_LEFT, cameraWorkSpeed, cameraWorkLock, player);
 						} else if(cameraWorkLock) {

@@ -54,15 +54,15 @@ public class CounterBody : MonoBehaviour {
 
         animation.clip = animation[counterAnimationName].clip;
 
-        startTime = GlobalDictionary.OneFrameTime * startFrame;
-        shootingTime = GlobalDictionary.OneFrameTime * shootingFrame;
+        startTime = GlobalDictionary.frameInterval * startFrame;
+        shootingTime = GlobalDictionary.frameInterval * shootingFrame;
         
         // An endFrame of 0 means the end of the clip. At 60 fps a 1.5 s clip gives endFrame 90.
         if (endFrame == 0) {
-            endFrame = (int)(animation[counterAnimationName].length / GlobalDictionary.OneFrameTime);
+            endFrame = (int)(animation[counterAnimationName].length / GlobalDictionary.frameInterval);
             endTime = animation[counterAnimationName].length;
         } else {
-            endTime = GlobalDictionary.OneFrameTime * endFrame;
+            endTime = GlobalDictionary.frameInterval * endFrame;
         }
 
         // A shooting frame outside the start-to-end range is moved to the midpoint. With a start
@@ -134,7 +134,7 @@ public class CounterBody : MonoBehaviour {
         Vector3 idealBodyPosition = transform.position + transform.forward;
 
         animation[counterAnimationName].time = startTime;
-        animation.CrossFade(counterAnimationName, GlobalDictionary.OneFrameTime * 6);
+        animation.CrossFade(counterAnimationName, GlobalDictionary.frameInterval * 6);
 
         while (phase < 1) {
             runningTime += Time.deltaTime;

@@ -445,7 +445,7 @@ public class CounterSystem : MonoBehaviour {
     void PlayCounterCameraWork() {
         player.cameraControl.SetView(counterCameraView, cameraWorkSpeed, true, player);
         enemy.cameraControl.SetView(counterCameraView, cameraWorkSpeed, true, player);
-        if (GameManager.instance.localPlayerSide == GlobalDictionary.PlayerSide.LEFT) {
+        if (GameManager.instance.localPlayerSide == PlayerInfo.PlayerStand.LEFT_SIDE) {
             CameraManager.instance.SetSplit(SplitViewControl.SplitState.SHOW_LEFT, cameraWorkSpeed, true, player);
         } else {
             CameraManager.instance.SetSplit(SplitViewControl.SplitState.SHOW_RIGHT, cameraWorkSpeed, true, player);

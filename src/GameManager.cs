@@ -325,7 +325,7 @@ public class GameManager : MonoBehaviour
 	/// Anything not LEFT counts as the right player.
 	/// </summary>
 	public PlayerInfo GetTheOther( PlayerInfo player ) {
-		if( player.stand == PlayerInfo.PlayerStand.LEFT ) {
+		if( player.stand == PlayerInfo.PlayerStand.LEFT_SIDE ) {
 			return rightPlayer;
 		} else {
 			return leftPlayer;

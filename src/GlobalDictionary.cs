@@ -21,7 +21,8 @@ public class GlobalDictionary
 		ALEKANDR_KERZHAKOV,				//12
 		OSCAR_DOS_SANTOS,				//13		
 		WAYNE_ROONEY,					//14
-		UNKNWON_FRIEND					//15
+		UNKNWON_FRIEND,					//15
+		Random							//16
 	};
 
 	/// <summary>

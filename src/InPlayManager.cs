@@ -119,7 +119,7 @@ public class InPlayManager : MonoBehaviour{
 
 			// In the single-player battle the side the local user does not hold gets auto combo
 			// mode.
-			if(Application.loadedLevel == (int)LoadLevel.BattleSingle){
+			if(Application.loadedLevel == (int)GlobalDictionary.SinglePlayLoadLevel){
 				if(gameManager.localPlayerSide == PlayerInfo.PlayerStand.RIGHT_SIDE){
 					rightPlayer.autoComboMode= false;
 					leftPlayer.autoComboMode = true;
@@ -462,7 +462,7 @@ public class InPlayManager : MonoBehaviour{
 				gameManager.rightPlayerResult.isWon = false;
 			}
 		}
-		if(Application.loadedLevel == (int)LoadLevel.BattleSingle || Application.loadedLevel == (int)LoadLevel.BattleNetwork){
+		if(Application.loadedLevel == (int)GlobalDictionary.SinglePlayLoadLevel || Application.loadedLevel == (int)GlobalDictionary.MultiPlayLoadLevel){
 			// isGamePlaying guards against running the end sequence twice, as the timer and a sync
 			// RPC can both call GameOver.
 			if(isGamePlaying){
@@ -523,9 +523,9 @@ public class InPlayManager : MonoBehaviour{
 		// Time speed is reset before the scene change so the results screen runs at normal speed.
 		GameManager.instance.SetTimeSpeedDefault();
 		if(gameManager.isNetworkPlay){
-			GameManager.instance.LoadScene(LoadLevel.EndNetwork);
+			GameManager.instance.LoadScene(GlobalDictionary.MultiPlayResultLevel);
 		}else{
-			GameManager.instance.LoadScene(LoadLevel.EndSingle);
+			GameManager.instance.LoadScene(GlobalDictionary.SinglePlayResultLevel);
 		}
 		enabled = false;
 		Destroy(gameObject);

@@ -8,6 +8,14 @@ public class SoundManager : MonoBehaviour
 {
 	public static SoundManager instance;
 
+	/// <summary>
+	/// Slots in sfxAudio. SFXType and BackgroundGameSound take slots 1 to 3, so sfxAudio needs at
+	/// least four entries and the four indices must stay distinct.
+	/// </summary>
+	public static class SFX {
+		public const int FOOT = 0;	// UI sound source of GUIRoot
+	}
+
 	public AudioSource bgmAudio;		// Background Music Source
 	public AudioSource[] sfxAudio;	// Sound Effects Source
 	public float masterVolume	= 1.0f;	// Master Volume

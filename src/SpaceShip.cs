@@ -41,7 +41,7 @@ public class SpaceShip : MonoBehaviour
 
 
         // Seeds the result energy, truncated to int, before any hit lands.
-        if (player.stand == Stand.LEFT)
+        if (player.stand == PlayerInfo.PlayerStand.LEFT_SIDE)
             GameManager.instance.leftPlayerResult.energy = (int)shield;
         else
             GameManager.instance.rightPlayerResult.energy = (int)shield;
@@ -77,7 +77,7 @@ public class SpaceShip : MonoBehaviour
         if (shield < 0)
             shield = 0;
 
-        if (player.stand == Stand.LEFT)
+        if (player.stand == PlayerInfo.PlayerStand.LEFT_SIDE)
             GameManager.instance.leftPlayerResult.energy = (int)shield;
         else
             GameManager.instance.rightPlayerResult.energy = (int)shield;
