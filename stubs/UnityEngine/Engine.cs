@@ -168,6 +168,7 @@ namespace UnityEngine
 			Time.time = frameStart + scaled;
 			Time.deltaTime = scaled;
 			Time.frameCount = frameCount;
+			Network.Pump();
 			foreach (MonoBehaviour m in Scripts(false))
 				if (!m.started && !m.destroyed && m.enabled && m.gameObject.activeInHierarchy) { m.started = true; Send(m, "Start"); }
 			SendAll("Update");

@@ -17,6 +17,8 @@ namespace UnityEngine
 		public static List<string> openedURLs = new List<string>();
 		/// The file PlayerPrefs reads and Save writes (null keeps them in memory only).
 		public static string prefsPath;
+		/// The folder the copies of the game on this machine share to meet over multicast and Group Play (null: this copy alone).
+		public static string lanFolder;
 		/// Every line the game logged, and the exceptions its scripts threw.
 		public static List<string> log = new List<string>();
 		public static List<Exception> exceptions = new List<Exception>();
