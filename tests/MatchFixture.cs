@@ -19,6 +19,19 @@ public static class MatchFixture
 		GlobalDictionary.CharacterType right = GlobalDictionary.CharacterType.LIONEL_MESSI, Action<PlayerInfo> tune = null)
 	{
 		StartTests.Start();
+		GameObject[] fighters = Prefabs(tune);
+		GameManager game = GameManager.instance;
+		game.leftPlayerType = left;
+		game.rightPlayerType = right;
+		Host.onLevelLoad = level => { if (level == 2) Scene(fighters); };
+		game.LoadScene(2);
+		Host.RunUntil(() => game.leftPlayer != null && game.rightPlayer != null, 1f);
+		return InPlayManager.instance;
+	}
+
+	/// Fills the effect bank with blanks and builds the fighter prefabs (tune, when given, changes each).
+	public static GameObject[] Prefabs(Action<PlayerInfo> tune = null)
+	{
 		GlobalEffectBank effects = GlobalEffectBank.instance;
 		foreach (System.Reflection.FieldInfo f in typeof(GlobalEffectBank).GetFields())
 			if (f.FieldType == typeof(GameObject)) f.SetValue(effects, Host.Asset(() => new GameObject(f.Name)));
@@ -32,16 +45,11 @@ public static class MatchFixture
 			fighters[i] = Host.Asset(() => Fighter(GlobalDictionary.GetCharacterType(i), ball));
 			if (tune != null) tune(fighters[i].GetComponent<PlayerInfo>());
 		}
-		GameManager game = GameManager.instance;
-		game.leftPlayerType = left;
-		game.rightPlayerType = right;
-		Host.onLevelLoad = level => { if (level == 2) Scene(fighters); };
-		game.LoadScene(2);
-		Host.RunUntil(() => game.leftPlayer != null && game.rightPlayer != null, 1f);
-		return InPlayManager.instance;
+		return fighters;
 	}
 
-	static void Scene(GameObject[] fighters)
+	/// Builds what the match scene holds (scene 2, and scene 4 for network play).
+	public static void Scene(GameObject[] fighters)
 	{
 		GameObject scene = FirstScene.Node("InPlay", null);
 		InPlayManager inPlay = scene.AddComponent<InPlayManager>();

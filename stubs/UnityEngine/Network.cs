@@ -151,6 +151,7 @@ namespace UnityEngine
 			try
 			{
 				listener = new TcpListener(IPAddress.Loopback, listenPort);
+				listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
 				listener.Start();
 			}
 			catch (SocketException e)
