@@ -66,14 +66,16 @@ namespace UnityEngine
 			return list;
 		}
 
-		// Awake and OnEnable for everything in this hierarchy that has become live.
+		static int activations;
+		// Awake (first time only) and OnEnable for everything in this hierarchy that has become live.
 		internal void Activated()
 		{
 			if (!live) return;
 			List<Component> all = new List<Component>();
 			foreach (Transform t in ownTransform.Hierarchy())
 				if (t.gameObject.activeInHierarchy) all.AddRange(t.gameObject.components);
-			foreach (Component c in all) if (c.gameObject.live) c.Wake();
+			int pass = ++activations;	// an activation nested in an Awake or OnEnable below takes a later pass; what it woke is skipped
+			foreach (Component c in all) if (c.gameObject.live && c.activatedIn < pass) { c.activatedIn = pass; c.Wake(); }
 		}
 
 		internal void Attach(Component c)
@@ -180,6 +182,7 @@ namespace UnityEngine
 	{
 		internal GameObject attachedTo;
 		internal bool awoken;
+		internal int activatedIn;
 		public GameObject gameObject { get { return attachedTo; } }
 		public Transform transform { get { return attachedTo.transform; } }
 		public override string name { get { return attachedTo.name; } set { attachedTo.name = value; } }
@@ -232,7 +235,6 @@ namespace UnityEngine
 		}
 		internal override void Wake()
 		{
-			if (awoken) return;
 			base.Wake();
 			if (isEnabled && gameObject.live && !destroyed && Engine.Runs(this)) Engine.Send(this, "OnEnable");
 		}

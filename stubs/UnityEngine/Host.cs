@@ -28,6 +28,7 @@ namespace UnityEngine
 		{
 			Engine.Reset();
 			Network.Reset();
+			com.unity3d.player.UnityPlayer.currentActivity = new object();
 			Time.time = Time.unscaledTime = Time.levelLoadTime = 0f;
 			Time.deltaTime = 0f;
 			Time.timeScale = 1f;
