@@ -1,38 +1,36 @@
 using System;
 using System.IO;
+using com.quavilor.renlavex;
 using UnityEngine;
 using Xunit;
 
-/// One copy of the game (a phone) in its own AppDomain, so with its own statics; the test drives its frames.
+/// One copy of the game (a phone) in its own AppDomain, so with its own statics; the test drives its frames
+/// and runs code in it through Do (lambdas that capture nothing, so that they cross to the copy).
 public class LanCopy : MarshalByRefObject
 {
-	public void Start(string lanFolder)
+	/// Starts the game on Android with a Group Play device that meets the other copies in folder, and opens the lobby.
+	public void Start(string folder)
 	{
-		Host.lanFolder = lanFolder;
+		Host.lanFolder = folder;
 		StartTests.Start(RuntimePlatform.Android);
+		GSWAndroidPlugIn.getInstance(com.unity3d.player.UnityPlayer.currentActivity).groupPlaySupported = true;
 		GameObject[] fighters = MatchFixture.Prefabs(p => p.gameObject.AddComponent<NetworkView>());
 		Host.onLevelLoad = level =>
 		{
-			if (level == 3) LanTests.MatchingScene();
+			if (level == 1) LobbyTests.BuildLobby();
+			if (level == 3) MatchingScene();
 			if (level != 4) return;
 			MatchFixture.Scene(fighters);
-			InPlayManager.instance.gameObject.AddComponent<NetworkView>();
-			InPlayManager.instance.pingText = FirstScene.Node("Ping", InPlayManager.instance.gameObject).AddComponent<GUIText>();
-			InPlayManager.instance.playTimeRemain = 5;
+			InPlayManager inPlay = InPlayManager.instance;
+			inPlay.gameObject.AddComponent<NetworkView>();
+			inPlay.pingText = FirstScene.Node("Ping", inPlay.gameObject).AddComponent<GUIText>();
+			inPlay.playTimeRemain = 6;
 		};
+		GameManager.instance.LoadScene(1);
 	}
-	public T Do<T>(Func<T> f) { return f(); }
-	public T Do<A, T>(Func<A, T> f, A arg) { return f(arg); }
-	public void Frame() { Host.Frame(); }
-	public void Mouse(float x, float y, bool held) { Host.Mouse(new Vector2(x, y), 0, held); }
-	public string Log() { return string.Join("\n", Host.log); }
-	public void Stop() { Host.Reset(); }
-}
 
-/// Job 15: a LAN match over Group Play between two copies of the game on this machine.
-public class LanTests
-{
-	public static void MatchingScene()
+	// Scene 3: NetworkManager with its notifier, and MatchingManager with its two loading views.
+	static void MatchingScene()
 	{
 		GameObject net = FirstScene.Node("Network Manager", null);
 		GamePeerUDPNotifier notifier = net.AddComponent<GamePeerUDPNotifier>();
@@ -41,139 +39,154 @@ public class LanTests
 		net.AddComponent<NetworkManager>();
 		GameObject matching = FirstScene.Node("Matching Manager", null);
 		MatchingManager manager = matching.AddComponent<MatchingManager>();
-		manager.loadingView = LoadingView("Loading View", matching);
-		manager.networkWaiting = LoadingView("Network Waiting", matching);
+		manager.loadingView = LobbyTests.LoadingView("Loading View", false);
+		manager.networkWaiting = LobbyTests.LoadingView("Network Waiting", true);
+		manager.loadingView.gameObject.SetActive(true);
+		manager.networkWaiting.gameObject.SetActive(true);
 		net.SetActive(true);
 		matching.SetActive(true);
 	}
 
-	static LoadingViewControl LoadingView(string name, GameObject parent)
+	public T Do<T>(Func<T> f) { return f(); }
+	public void Frame() { Host.Frame(); }
+	/// Gives a touch of one finger at a screen point.
+	public void Touch(float x, float y, TouchPhase phase) { Host.Touch(0, new Vector2(x, y), phase); }
+	public void Stop() { Host.Reset(); }
+}
+
+/// Job 15: two phones meet over Group Play and play a match in step; here two copies of the game on this machine.
+public class LanTests : IDisposable
+{
+	readonly string folder = Path.Combine(Path.GetTempPath(), "lan-" + Guid.NewGuid().ToString("N"));
+	readonly AppDomain[] domains = new AppDomain[2];
+	readonly LanCopy a, b;      // a presses group play first, so it is the group's server
+
+	public LanTests()
 	{
-		LoadingViewControl view = FirstScene.Node(name, parent).AddComponent<LoadingViewControl>();
-		view.leftSlot = view.gameObject.AddComponent<PhotoSlot>();
-		view.rightSlot = view.gameObject.AddComponent<PhotoSlot>();
-		view.leftName = view.gameObject.AddComponent<NameTagSlot>();
-		view.rightName = view.gameObject.AddComponent<NameTagSlot>();
-		GameObject[] faces = new GameObject[15];
-		for (int i = 0; i < faces.Length; i++) faces[i] = FirstScene.Node("Face " + i, view.gameObject);
-		view.leftSlot.photos = view.rightSlot.photos = view.leftName.nameTags = view.rightName.nameTags = faces;
-		return view;
+		string dir = Path.GetDirectoryName(new Uri(typeof(LanCopy).Assembly.CodeBase).LocalPath);
+		for (int i = 0; i < 2; i++)
+			domains[i] = AppDomain.CreateDomain("phone " + i, null, new AppDomainSetup { ApplicationBase = dir });
+		a = (LanCopy)domains[0].CreateInstanceAndUnwrap(typeof(LanCopy).Assembly.FullName, typeof(LanCopy).FullName);
+		b = (LanCopy)domains[1].CreateInstanceAndUnwrap(typeof(LanCopy).Assembly.FullName, typeof(LanCopy).FullName);
 	}
 
-	static void Both(LanCopy a, LanCopy b, float seconds)
+	public void Dispose()
 	{
-		for (int i = 0; i < seconds * 60; i++) { a.Frame(); b.Frame(); }
+		a.Stop();
+		b.Stop();
+		foreach (AppDomain d in domains) AppDomain.Unload(d);
+		if (Directory.Exists(folder)) Directory.Delete(folder, true);
 	}
 
-	static bool BothUntil(LanCopy a, LanCopy b, Func<bool> condition, float seconds)
+	// Runs both copies frame by frame, in turn, for the given seconds or until the condition holds in both.
+	bool Both(float seconds, Func<bool> until = null)
 	{
 		for (int i = 0; i < seconds * 60; i++)
 		{
-			if (a.Do(condition) && b.Do(condition)) return true;
-			a.Frame(); b.Frame();
+			if (until != null && a.Do(until) && b.Do(until)) return true;
+			a.Frame();
+			b.Frame();
 		}
-		return false;
+		return until != null && a.Do(until) && b.Do(until);
 	}
 
-	static LanCopy Copy(string name, out AppDomain domain)
+	void Tap(LanCopy copy, float x, float y)
 	{
-		string dir = Path.GetDirectoryName(new Uri(typeof(LanCopy).Assembly.CodeBase).LocalPath);
-		domain = AppDomain.CreateDomain(name, null, new AppDomainSetup { ApplicationBase = dir });
-		return (LanCopy)domain.CreateInstanceAndUnwrap(typeof(LanCopy).Assembly.FullName, typeof(LanCopy).FullName);
+		copy.Touch(x, y, TouchPhase.Began);
+		Both(0.1f);
+		copy.Touch(x, y, TouchPhase.Ended);
+		Both(0.1f);
 	}
 
-	/// Starts two copies in one group, presses group play on both and runs them to the start of a match.
-	static void Meet(out LanCopy server, out LanCopy client)
+	/// From the lobby, a picks another character, both press group play (a first), and both run to the match.
+	void Meet()
 	{
-		server = Copy("phone A", out domains[0]);
-		client = Copy("phone B", out domains[1]);
-		server.Start(folder);
-		client.Start(folder);
-		Both(server, client, 0.2f);
-		Func<object> join = () =>
-		{
-			GalaxySoccerWarsAndroidPlugIn.instance.StartGroupPlay();
-			return null;
-		};
-		server.Do(join); client.Do(join);
-		Both(server, client, 0.5f);
-		Func<bool> go = () =>
-		{
-			GameManager game = GameManager.instance;
-			bool isServer = GalaxySoccerWarsAndroidPlugIn.instance.IsGroupoPlayServer();
-			game.isNetworkPlay = true;
-			game.localPlayerSide = isServer ? PlayerInfo.PlayerStand.LEFT_SIDE : PlayerInfo.PlayerStand.RIGHT_SIDE;
-			game.localPlayerType = isServer ? GlobalDictionary.CharacterType.CRISTIANO_RONALDO : GlobalDictionary.CharacterType.IKER_CASILLAS;
-			return game.LoadScene(3);
-		};
-		Assert.True(server.Do(go));
-		Assert.True(client.Do(go));
-		Assert.True(BothUntil(server, client, () => InPlayManager.instance && InPlayManager.instance.isGamePlaying, 15f));
-	}
-
-	static string folder;
-	static AppDomain[] domains = new AppDomain[2];
-
-	public LanTests() { folder = Path.Combine(Path.GetTempPath(), "lan-" + Guid.NewGuid().ToString("N")); }
-
-	static void End(LanCopy a, LanCopy b, string name = "")
-	{
-		File.WriteAllText("/tmp/lan/a" + name + ".log", a.Log()); File.WriteAllText("/tmp/lan/b" + name + ".log", b.Log());
-		a.Stop(); b.Stop();
-		AppDomain.Unload(domains[0]); AppDomain.Unload(domains[1]);
-		Directory.Delete(folder, true);
+		a.Start(folder);
+		b.Start(folder);
+		Both(0.3f);
+		Tap(a, 140, 360);
+		Both(0.6f);
+		Tap(a, 640, 60);
+		Tap(b, 640, 60);
+		a.Touch(640, 650, TouchPhase.Began);            // a touch skips the two tutorial hints
+		b.Touch(640, 650, TouchPhase.Began);
+		Assert.True(Both(8f, () => Application.loadedLevel == 3));
+		a.Touch(640, 650, TouchPhase.Ended);
+		b.Touch(640, 650, TouchPhase.Ended);
+		Assert.True(Both(15f, () => InPlayManager.instance && InPlayManager.instance.isGamePlaying));
 	}
 
 	[Fact]
-	public void TwoCopiesMeetOverGroupPlayAndPlayAMatchInStep()
+	public void TwoPhonesMeetOverGroupPlayAndPlayAMatchInStep()
 	{
-		LanCopy a, b;
-		Meet(out a, out b);
-		try
+		Meet();
+		Func<string> sides = () => GameManager.instance.leftPlayer.characterType + (GameManager.instance.leftPlayer.isLocalUser ? "*" : "") + " " + GameManager.instance.rightPlayer.characterType + (GameManager.instance.rightPlayer.isLocalUser ? "*" : "");
+		Assert.Equal("LIONEL_MESSI* IKER_CASILLAS", a.Do(sides));
+		Assert.Equal("LIONEL_MESSI IKER_CASILLAS*", b.Do(sides));
+
+		// A combo made on a (TOUCH, UP, DOWN, then the shot) is mirrored on b, and the shot's damage is the same on both.
+		Func<string> fight = () => GameManager.instance.leftPlayer.comboSystem.currentState.name + " " + GameManager.instance.leftPlayer.scoreEarn + " " + GameManager.instance.leftPlayer.fever + " " + GameManager.instance.rightPlayer.mySpaceShip.shield;
+		float[] from = { 400, 300, 400 }, to = { 400, 400, 300 };
+		string[] node = { "Combo", "Up", "Down" };
+		for (int step = 0; step < 3; step++)
 		{
-			Func<string> sides = () => GameManager.instance.localPlayerSide + " " + GameManager.instance.leftPlayer.characterType + (GameManager.instance.leftPlayer.isLocalUser ? "*" : "") + " " + GameManager.instance.rightPlayer.characterType + (GameManager.instance.rightPlayer.isLocalUser ? "*" : "");
-			Assert.Equal("LEFT_SIDE CRISTIANO_RONALDO* IKER_CASILLAS", a.Do(sides));
-			Assert.Equal("RIGHT_SIDE CRISTIANO_RONALDO IKER_CASILLAS*", b.Do(sides));
-
-			Both(a, b, 1.5f);
-			Func<float> clock = () => GameManager.time;
-			Assert.InRange(b.Do(clock) - a.Do(clock), -0.04f, 0f);
-			Func<int> remain = () => InPlayManager.instance.playTimeRemain;
-			Assert.Equal(a.Do(remain), b.Do(remain));
-			Assert.True(a.Do(remain) < 5);
-
-			Func<string> state = () => GameManager.instance.state + " " + GUIRoot.instance.popUp.isShowing + " " + GUIRoot.instance.popUp.text.text + " " + InPlayManager.instance.pingText.text;
-			for (int i = 0; i < 90; i++) a.Frame();
-			File.WriteAllText("/tmp/lan/trace.txt", a.Do(state) + "\n" + b.Do(state));
-			Both(a, b, 0.5f);
-			File.AppendAllText("/tmp/lan/trace.txt", "\n" + a.Do(state) + "\n" + b.Do(state));
-
-			Assert.True(BothUntil(a, b, () => Application.loadedLevel == 6, 15f));
-			Func<string> result = () => GameManager.instance.leftPlayerResult.isWon + " " + GameManager.instance.rightPlayerResult.isWon;
-			Assert.Equal(a.Do(result), b.Do(result));
-			File.AppendAllText("/tmp/lan/trace.txt", "\n" + a.Do(result) + "\n" + b.Do(result));
+			for (int i = 0; i < 120 && !a.Do(fight).StartsWith(node[step] + " "); i++) Both(1 / 60f);
+			Both(0.15f);
+			a.Touch(640, from[step], TouchPhase.Began);
+			Both(1 / 60f);
+			a.Touch(640, to[step], TouchPhase.Moved);
+			Both(1 / 60f);
+			a.Touch(640, to[step], TouchPhase.Ended);
+			Both(2 / 60f);
+			Assert.Equal(a.Do(fight), b.Do(fight));
 		}
-		finally { End(a, b); }
+		Assert.True(Both(2f, () => GameManager.instance.rightPlayer.mySpaceShip.shield < 100));
+		Assert.Equal("Shot 450 11 98", a.Do(fight));
+		Assert.Equal(a.Do(fight), b.Do(fight));
+
+		// The clock and the remaining time follow the server.
+		Both(1f);
+		Func<float> clock = () => GameManager.time;
+		Assert.InRange(b.Do(clock) - a.Do(clock), -0.04f, 0f);
+		Func<string> remain = () => InPlayManager.instance.playTimeRemain + " " + InPlayManager.instance.timer.second + " " + InPlayManager.instance.timer.digit1.countForDebug;
+		Assert.Equal(a.Do(remain), b.Do(remain));
+
+		// While b is stalled, a's ping shows the clock's lag, and past the limit a pauses with the bad-network
+		// pop-up until b's clock comes back.
+		Func<string> network = () => GameManager.instance.state + " " + GUIRoot.instance.popUp.isShowing;
+		Func<int> ping = () => int.Parse(InPlayManager.instance.pingText.text.Substring(5));
+		Assert.InRange(a.Do(ping), 0, 50);
+		for (int i = 0; i < 45; i++) a.Frame();
+		Assert.InRange(a.Do(ping), 700, 800);
+		Assert.Equal("GAMESTATE_RUNNING False", a.Do(network));
+		for (int i = 0; i < 75; i++) a.Frame();
+		Assert.InRange(a.Do(ping), 1300, 1450);
+		Assert.Equal("GAMESTATE_PAUSE True", a.Do(network));
+		Assert.Equal("Paused\n\nNetwork is unstable.", a.Do(() => GUIRoot.instance.popUp.text.text));
+		Both(0.3f);
+		Assert.InRange(a.Do(ping), 0, 50);
+		Assert.Equal("GAMESTATE_RUNNING False", a.Do(network));
+
+		// The match ends on both by time, with the same result.
+		Assert.True(Both(12f, () => Application.loadedLevel == 6));
+		Func<string> result = () => GameManager.instance.leftPlayerResult.isWon + " " + GameManager.instance.rightPlayerResult.isWon + " " + Network.peerType + " " + Host.exceptions.Count;
+		Assert.Equal("True False Disconnected 0", a.Do(result));
+		Assert.Equal("True False Disconnected 0", b.Do(result));
 	}
 
 	[Fact]
-	public void AnOpponentLeavingMidMatchPausesTheOtherAndSendsItToTheLobby()
+	public void AnOpponentLeavingMidMatchPausesTheOtherWithThePopUpAndSendsItToTheLobby()
 	{
-		LanCopy a, b;
-		Meet(out a, out b);
-		try
-		{
-			Both(a, b, 0.5f);
-			Func<bool> quit = () => GameManager.instance.LoadScene(1);
-			Assert.True(b.Do(quit));
-			Both(a, b, 0.5f);
-			Func<string> state = () => Application.loadedLevel + " " + GameManager.instance.state + " " + GUIRoot.instance.popUp.isShowing + " " + GUIRoot.instance.popUp.text.text;
-			File.WriteAllText("/tmp/lan/trace2.txt", a.Do(state) + "\n" + b.Do(state));
-			Both(a, b, 0.6f);
-			File.AppendAllText("/tmp/lan/trace2.txt", "\n" + a.Do(state) + "\n" + b.Do(state));
-			Both(a, b, 1f);
-			File.AppendAllText("/tmp/lan/trace2.txt", "\n" + a.Do(state) + "\n" + b.Do(state));
-		}
-		finally { End(a, b, "2"); }
+		Meet();
+		Both(0.5f);
+		Assert.True(b.Do(() => GameManager.instance.LoadScene(1)));     // the quit banner's quit
+		Func<string> state = () => Application.loadedLevel + " " + GameManager.instance.state + " " + (GUIRoot.instance.popUp.isShowing ? GUIRoot.instance.popUp.text.text.Replace('\n', ' ') : "");
+		Both(0.9f);
+		Assert.Equal("4 GAMESTATE_RUNNING ", a.Do(state));
+		Both(0.2f);
+		Assert.Equal("4 GAMESTATE_PAUSE GroupPlay Disconnected. The opponent has left the match.", a.Do(state));
+		Assert.True(Both(1.2f, () => Application.loadedLevel == 1));
+		Assert.Equal(NetworkPeerType.Disconnected, a.Do(() => Network.peerType));
+		Assert.Equal(0, a.Do(() => Host.exceptions.Count));
 	}
 }

@@ -37,7 +37,7 @@ public class LobbyTests
 		return ui;
 	}
 
-	static LoadingViewControl LoadingView(string name, bool network)
+	public static LoadingViewControl LoadingView(string name, bool network)
 	{
 		GameObject go = Node(name, null);
 		LoadingViewControl view = go.AddComponent<LoadingViewControl>();
@@ -53,7 +53,7 @@ public class LobbyTests
 		return view;
 	}
 
-	static void BuildLobby()
+	public static void BuildLobby()
 	{
 		GameObject lobby = Node("Lobby", null);
 		LobbyManager manager = lobby.AddComponent<LobbyManager>();

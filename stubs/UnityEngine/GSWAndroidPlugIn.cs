@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace com.quavilor.renlavex
 {
-	public class GSWAndroidPlugIn
+	public partial class GSWAndroidPlugIn
 	{
 		static GSWAndroidPlugIn instance;
 		readonly object activity;
@@ -26,7 +26,7 @@ namespace com.quavilor.renlavex
 		public void vibrate(long milliseconds) { vibrator.Add("vibrate " + milliseconds); }
 		public void vibrate(long[] pattern, int repeat) { vibrator.Add("vibrate [" + string.Join(",", pattern) + "] " + repeat); }
 		public void stop() { vibrator.Add("stop"); }
-		public void shutdown() { isShutdown = true; }
+		public void shutdown() { isShutdown = true; LeaveNetwork(); }
 
 		/// Group play: whether the device supports it answers what the host or a test set (false unless set).
 		public bool groupPlaySupported;
