@@ -144,13 +144,6 @@ public class LanTests : IDisposable
 		Assert.Equal("Shot 450 11 98", a.Do(fight));
 		Assert.Equal(a.Do(fight), b.Do(fight));
 
-		// The clock and the remaining time follow the server.
-		Both(1f);
-		Func<float> clock = () => GameManager.time;
-		Assert.InRange(b.Do(clock) - a.Do(clock), -0.04f, 0f);
-		Func<string> remain = () => InPlayManager.instance.playTimeRemain + " " + InPlayManager.instance.timer.second + " " + InPlayManager.instance.timer.digit1.countForDebug;
-		Assert.Equal(a.Do(remain), b.Do(remain));
-
 		// While b is stalled, a's ping shows the clock's lag, and past the limit a pauses with the bad-network
 		// pop-up until b's clock comes back.
 		Func<string> network = () => GameManager.instance.state + " " + GUIRoot.instance.popUp.isShowing;
@@ -166,6 +159,12 @@ public class LanTests : IDisposable
 		Both(0.3f);
 		Assert.InRange(a.Do(ping), 0, 50);
 		Assert.Equal("GAMESTATE_RUNNING False", a.Do(network));
+
+		// The clock (stopped on a while it paused) and the remaining time follow the server.
+		Func<float> clock = () => GameManager.time;
+		Assert.InRange(b.Do(clock) - a.Do(clock), -0.04f, 0f);
+		Func<string> remain = () => InPlayManager.instance.playTimeRemain + " " + InPlayManager.instance.timer.second + " " + InPlayManager.instance.timer.digit1.countForDebug;
+		Assert.Equal(a.Do(remain), b.Do(remain));
 
 		// The match ends on both by time, with the same result.
 		Assert.True(Both(12f, () => Application.loadedLevel == 6));
@@ -187,6 +186,6 @@ public class LanTests : IDisposable
 		Assert.Equal("4 GAMESTATE_PAUSE GroupPlay Disconnected. The opponent has left the match.", a.Do(state));
 		Assert.True(Both(1.2f, () => Application.loadedLevel == 1));
 		Assert.Equal(NetworkPeerType.Disconnected, a.Do(() => Network.peerType));
-		Assert.Equal(0, a.Do(() => Host.exceptions.Count));
+		Assert.Equal(0, a.Do(() => Host.exceptions.Count) + b.Do(() => Host.exceptions.Count));
 	}
 }

@@ -141,7 +141,7 @@ namespace UnityEngine
 
 		internal static NetworkPlayer Player(int index)
 		{
-			foreach (Peer p in peers) if (p.player.index == index) return p.player;
+			foreach (Peer p in peers) if (p.welcomed && p.player.index == index) return p.player;
 			return index == playerIndex ? player : new NetworkPlayer { index = index };
 		}
 
