@@ -89,6 +89,7 @@ public class HUIDigit : MonoBehaviour {
 			phase += speed * Time.deltaTime;
 			yield return new WaitForFixedUpdate();
 		}
+		number[digit].transform.rotation = transform.rotation;
 		number[previous].SetActive(false);
 	}
 	#endregion

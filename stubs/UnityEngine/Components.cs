@@ -73,7 +73,10 @@ namespace UnityEngine
 	{
 		public static Color color = Color.white;
 		public static int depth;
-		public static void DrawTexture(Rect position, Texture image) { }
+		/// Stand-in only: the last texture DrawTexture drew, and where.
+		public static Texture drawnTexture;
+		public static Rect drawnRect;
+		public static void DrawTexture(Rect position, Texture image) { drawnRect = position; drawnTexture = image; }
 		public static void Label(Rect position, string text) { }
 		public static bool Button(Rect position, string text) { return false; }
 	}

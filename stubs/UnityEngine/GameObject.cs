@@ -232,8 +232,7 @@ namespace UnityEngine
 		}
 		internal override void Wake()
 		{
-			if (awoken) return;
-			base.Wake();
+			if (!awoken) base.Wake();
 			if (isEnabled && gameObject.live && !destroyed && Engine.Runs(this)) Engine.Send(this, "OnEnable");
 		}
 	}

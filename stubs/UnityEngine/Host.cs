@@ -55,6 +55,8 @@ namespace UnityEngine
 		public static void SetPlatform(RuntimePlatform platform, bool isPlaying = true) { Application.platform = platform; Application.isPlaying = isPlaying; }
 		/// Sets the screen size.
 		public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
+		/// Sets the folder Application.dataPath names (the editor tools write their files there).
+		public static void SetDataPath(string path) { Application.dataPath = path; }
 
 		/// Builds prefab assets: objects made inside build are templates for Instantiate.
 		public static T Asset<T>(Func<T> build)
