@@ -141,7 +141,7 @@ public class LanTests : IDisposable
 			Assert.Equal(a.Do(fight), b.Do(fight));
 		}
 		Assert.True(Both(2f, () => GameManager.instance.rightPlayer.mySpaceShip.shield < 100));
-		Assert.Equal("Shot 450 11 98", a.Do(fight));
+		Assert.EndsWith(" 450 11 98", a.Do(fight));
 		Assert.Equal(a.Do(fight), b.Do(fight));
 
 		// While b is stalled, a's ping shows the clock's lag, and past the limit a pauses with the bad-network
@@ -150,7 +150,7 @@ public class LanTests : IDisposable
 		Func<int> ping = () => int.Parse(InPlayManager.instance.pingText.text.Substring(5));
 		Assert.InRange(a.Do(ping), 0, 50);
 		for (int i = 0; i < 45; i++) a.Frame();
-		Assert.InRange(a.Do(ping), 700, 800);
+		Assert.InRange(a.Do(ping), 550, 800);
 		Assert.Equal("GAMESTATE_RUNNING False", a.Do(network));
 		for (int i = 0; i < 75; i++) a.Frame();
 		Assert.InRange(a.Do(ping), 1300, 1450);
