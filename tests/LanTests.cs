@@ -104,9 +104,9 @@ public class LanTests : IDisposable
 		a.Start(folder);
 		b.Start(folder);
 		Both(0.3f);
-		Tap(a, 140, 360);
+		Tap(a, 140, 360);                   // the left arrow: a picks LIONEL_MESSI, b keeps IKER_CASILLAS
 		Both(0.6f);
-		Tap(a, 640, 60);
+		Tap(a, 640, 60);                    // group play
 		Tap(b, 640, 60);
 		a.Touch(640, 650, TouchPhase.Began);            // a touch skips the two tutorial hints
 		b.Touch(640, 650, TouchPhase.Began);
