@@ -238,9 +238,6 @@ public class InPlayManager : MonoBehaviour{
 	
 	IEnumerator PingUpdate () {
 		bool badNetwork = false;
-		// This local hides the field of the same name, so OnDestroy never sees the popup state set
-		// here.
-		bool badNetworkActivated = false;
 		while(true){
 			if(pingText){
 				// Milliseconds since the last clock update arrived. For example, a clock at 2.40

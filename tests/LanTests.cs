@@ -188,4 +188,15 @@ public class LanTests : IDisposable
 		Assert.Equal(NetworkPeerType.Disconnected, a.Do(() => Network.peerType));
 		Assert.Equal(0, a.Do(() => Host.exceptions.Count) + b.Do(() => Host.exceptions.Count));
 	}
+
+	[Fact]
+	public void LeavingAMatchPausedByTheBadNetworkTakesItsPopUpAway()
+	{
+		Meet();
+		for (int i = 0; i < 120; i++) a.Frame();        // b stalls: a pauses with the bad-network pop-up
+		Assert.True(a.Do(() => GUIRoot.instance.popUp.isShowing));
+		Assert.True(a.Do(() => GameManager.instance.LoadScene(1)));
+		a.Frame();
+		Assert.Equal("1 False", a.Do(() => Application.loadedLevel + " " + GUIRoot.instance.popUp.isShowing));
+	}
 }
