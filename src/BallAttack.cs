@@ -142,7 +142,7 @@ public class BallAttack : MonoBehaviour {
 
             // A non-negative dot product means the two balls travel roughly the same way, so they
             // bounce apart; opposite-facing balls of different owners destroy each other.
-            float directionToTarget = Vector3.Dot(targetBall.velocity, direction);
+            float directionToTarget = Vector3.Dot(targetBall.direction, direction);
 
             if (directionToTarget >= 0)
             { //Bump Out

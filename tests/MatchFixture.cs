@@ -36,6 +36,7 @@ public static class MatchFixture
 		game.leftPlayerType = left;
 		game.rightPlayerType = right;
 		Host.onLevelLoad = level => { if (level == 2) Scene(fighters); };
+		UnityEngine.Random.seed = 7;
 		game.LoadScene(2);
 		Host.RunUntil(() => game.leftPlayer != null && game.rightPlayer != null, 1f);
 		return InPlayManager.instance;
@@ -61,6 +62,7 @@ public static class MatchFixture
 		inPlay.youWin = Switch("You Win", scene, false);
 		inPlay.youLose = Switch("You Lose", scene, false);
 		inPlay.gameOver = Switch("Game Over", scene, false);
+		foreach (TransformSwitch banner in new[] { inPlay.youWin, inPlay.youLose, inPlay.gameOver }) banner.gameObject.SetActive(false);
 		Hud(inPlay, "left", "Left", -500);
 		Hud(inPlay, "right", "Right", 500);
 
@@ -170,10 +172,11 @@ public static class MatchFixture
 		p.comboSystem = combo.AddComponent<ComboSystem>();
 		p.comboSystem.player = p;
 		ComboState idle = Node(p, "Idle", 60, 0, null), up = Node(p, "Up", 40, 20, idle), down = Node(p, "Down", 40, 20, idle), shot = Node(p, "Shot", 30, 0, idle);
-		ComboState fever = p.feverRoot = Node(p, "Fever", 60, 30, idle), feverShot = Node(p, "Fever Shot", 30, 0, idle);
+		ComboState fever = p.feverRoot = Node(p, "Fever", 60, 30, idle), feverShot = Node(p, "Fever Shot", 120, 0, idle);
 		ComboState defense = p.feverDefenseRoot = Node(p, "Defense", 120, 0, null);
 		idle.isRootNode = true;
-		defense.defaultNext = idle.defaultNext = idle;
+		defense.defaultNext = defense;
+		idle.defaultNext = idle;
 		defense.failCheck = defense.timeOutCheck = false;
 		shot.isShoot = feverShot.isShoot = true;
 		shot.shootingFrame = feverShot.shootingFrame = 10;

@@ -66,14 +66,16 @@ namespace UnityEngine
 			return list;
 		}
 
-		// Awake and OnEnable for everything in this hierarchy that has become live.
+		// Awake and OnEnable for everything in this hierarchy that has become live (OnEnable alone for what woke before).
 		internal void Activated()
 		{
 			if (!live) return;
 			List<Component> all = new List<Component>();
 			foreach (Transform t in ownTransform.Hierarchy())
 				if (t.gameObject.activeInHierarchy) all.AddRange(t.gameObject.components);
-			foreach (Component c in all) if (c.gameObject.live) c.Wake();
+			foreach (Component c in all)
+				if (c.gameObject.live && c.awoken && c is Behaviour && ((Behaviour)c).enabled && Engine.Runs(c)) Engine.Send(c, "OnEnable");
+				else if (c.gameObject.live) c.Wake();
 		}
 
 		internal void Attach(Component c)

@@ -78,9 +78,11 @@ namespace UnityEngine
 			return condition();
 		}
 
-		/// Gives a touch for this frame: a new finger begins, a known one moves or ends.
+		/// Gives a touch for this frame: a new finger begins, a known one moves or ends. As Unity simulates the mouse
+		/// with touches, the mouse position follows the first finger.
 		public static void Touch(int fingerId, Vector2 position, TouchPhase phase)
 		{
+			if (Input.touchList.Count == 0 || Input.touchList[0].fingerId == fingerId) Input.mousePosition = position;
 			int i = Input.touchList.FindIndex(t => t.fingerId == fingerId);
 			UnityEngine.Touch touch = i >= 0 ? Input.touchList[i] : new UnityEngine.Touch { fingerId = fingerId, position = position, tapCount = 1 };
 			touch.deltaPosition = position - touch.position;

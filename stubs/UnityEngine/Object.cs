@@ -71,7 +71,7 @@ namespace UnityEngine
 			clone.name = source.name + "(Clone)";
 			if (pose != null) { clone.transform.position = pose.position; clone.transform.rotation = pose.rotation; }
 			foreach (KeyValuePair<Object, Object> pair in map)
-				if (pair.Key is Component) CopyFields(pair.Key, pair.Value, map);
+				if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map);
 			clone.Activated();
 			return comp != null ? map[comp] : clone;
 		}
