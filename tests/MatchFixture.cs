@@ -7,7 +7,8 @@ using State = InputManager.InputState;
 /// InPlayManager with its HUD and the players' positions, CameraManager with SplitViewControl, and
 /// the fighter prefabs InPlayManager.playerPrefab spawns, one for each of the first six characters.
 /// Every fighter has the same combo tree: Idle (root, TOUCH) -> Up (UP) -> Down (DOWN) -> Shot (end
-/// node, shoots), each falling back to Idle; Fever (TOUCH) -> Fever Shot (not counterable); Defense.
+/// node, shoots), each falling back to Idle; Fever (TOUCH) -> Fever Shot (not counterable, long enough
+/// for its ball to land); Defense (loops). Random is seeded, so the CPU side plays the same each run.
 /// </summary>
 public static class MatchFixture
 {

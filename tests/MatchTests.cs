@@ -10,12 +10,12 @@ public class MatchTests
 	static InPlayManager m;
 	static PlayerInfo left, right;
 
-	static void Play(Type leftType = Type.CRISTIANO_RONALDO, Type rightType = Type.LIONEL_MESSI)
+	static void Play(Type leftType = Type.CRISTIANO_RONALDO, Type rightType = Type.LIONEL_MESSI, bool go = true)
 	{
 		m = MatchFixture.Match(leftType, rightType);
 		left = GameManager.instance.leftPlayer;
 		right = GameManager.instance.rightPlayer;
-		Assert.True(Host.RunUntil(() => m.isGamePlaying, 2f));
+		if (go) Assert.True(Host.RunUntil(() => m.isGamePlaying, 2f));
 	}
 
 	static BallAttack BallOf(PlayerInfo owner) { return Object.FindObjectsOfType(typeof(BallAttack)).Cast<BallAttack>().FirstOrDefault(b => b.ballOwner == owner && b.enabled); }
@@ -51,7 +51,7 @@ public class MatchTests
 	[Fact]
 	public void MatchSpawnsCountsNinetySecondsAndEndsByShields()
 	{
-		Play();
+		Play(go: false);
 		Assert.Equal(Type.CRISTIANO_RONALDO, left.characterType);
 		Assert.Equal(Type.LIONEL_MESSI, right.characterType);
 		Assert.True(left == m.leftPlayer && right == m.rightPlayer && right.stand == PlayerInfo.PlayerStand.RIGHT_SIDE);
@@ -60,7 +60,9 @@ public class MatchTests
 		Assert.True(m.leftPlayerPhoto.photos[1].activeSelf && m.rightPlayerNameTag.nameTags[2].activeSelf && !m.rightPlayerNameTag.nameTags[1].activeSelf);
 		Assert.False(m.counterButtonRight.gameObject.activeSelf);
 		Assert.Equal("Insert Coin", m.rightScore.text);
-		Assert.True(m.ready == null && m.go.isOn);
+		Assert.True(m.ready.isOn && !m.go.isOn && !GameManager.instance.IsRunning());
+		Assert.True(Host.RunUntil(() => m.isGamePlaying, 2f));
+		Assert.True(m.ready == null && m.go.isOn && GameManager.instance.IsRunning());
 
 		Assert.Equal(90, m.timer.second);
 		Assert.True(Host.RunUntil(() => m.timer.second == 89, 1.1f));
