@@ -43,6 +43,7 @@ public static class FirstScene
 		managers.AddComponent<GameManager>().gameName = "Soccer Combo";
 		managers.AddComponent<DisplayManager>();
 		SoundManager sound = managers.AddComponent<SoundManager>();
+		sound.mute = false;
 		sound.sfxAudio = new AudioSource[] { Node("SFX 0", managers).AddComponent<AudioSource>(), Node("SFX 1", managers).AddComponent<AudioSource>(), Node("SFX 2", managers).AddComponent<AudioSource>(), Node("SFX 3", managers).AddComponent<AudioSource>() };
 		GlobalSoundBank bank = managers.AddComponent<GlobalSoundBank>();
 		foreach (System.Reflection.FieldInfo f in typeof(GlobalSoundBank).GetFields())

@@ -364,7 +364,7 @@ public class CameraGuideMusicTests
 		Assert.Same(user, sound.sfxAudio[SFXType.USER_SFX]);
 		Assert.Same(enemy, sound.sfxAudio[SFXType.ENEMY_SFX]);
 		Assert.Same(inPlay.sfx, sound.sfxAudio[BackgroundGameSound.InPlay]);
-		Assert.True(user.mute && enemy.mute && sound.bgmAudio.mute);
+		Assert.False(user.mute || enemy.mute || sound.bgmAudio.mute);
 		Assert.True(sound.SetSFXVolume(0.3f));
 		Assert.False(sound.SetSFXVolume(0.3f));
 		foreach (AudioSource source in sound.sfxAudio) Assert.Equal(0.3f, source.volume);
@@ -385,11 +385,13 @@ public class CameraGuideMusicTests
 
 		AudioSource music = sound.bgmAudio, next = FirstScene.Node("Music", sound.gameObject).AddComponent<AudioSource>();
 		sound.SetBGMVolume(0.6f);
-		sound.mute = false;
 		sound.SetBGMAudio(next);
 		Assert.False(music.isPlaying);
 		Assert.True(next.loop && !next.mute && next.volume == 0.6f);
 		sound.Mute();
 		Assert.True(next.mute && user.mute && enemy.mute);
+		AudioSource last = FirstScene.Node("Music 2", sound.gameObject).AddComponent<AudioSource>();
+		sound.SetBGMAudio(last);
+		Assert.True(last.mute);
 	}
 }
