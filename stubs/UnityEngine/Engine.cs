@@ -156,6 +156,7 @@ namespace UnityEngine
 			Time.unscaledTime += dt;
 			fixedTimeAccumulator += scaled;
 			float frameStart = Time.time;
+			Time.time = frameStart + scaled - fixedTimeAccumulator;	// the fixed clock trails the frame's, as Unity's does
 			while (fixedTimeAccumulator >= Time.fixedDeltaTime - 1e-6f)
 			{
 				fixedTimeAccumulator -= Time.fixedDeltaTime;
