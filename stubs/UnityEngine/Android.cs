@@ -12,17 +12,12 @@ namespace UnityEngine
 		public static int AttachCurrentThread() { return 0; }
 	}
 
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaObject
 	{
 		internal object target;
 		internal Type type;
 
 		internal AndroidJavaObject(object target, Type type) { this.target = target; this.type = type; }
-		public AndroidJavaObject(string className, params object[] args)
-		{
-			type = Find(className);
-			target = Activator.CreateInstance(type, Unwrap(args));
-		}
 
 		internal static Type Find(string className)
 		{
@@ -59,7 +54,6 @@ namespace UnityEngine
 
 		public void Call(string methodName, params object[] args) { Invoke(methodName, args, false); }
 		public T Call<T>(string methodName, params object[] args) { return Wrap<T>(Invoke(methodName, args, false)); }
-		public void CallStatic(string methodName, params object[] args) { Invoke(methodName, args, true); }
 		public T CallStatic<T>(string methodName, params object[] args) { return Wrap<T>(Invoke(methodName, args, true)); }
 		public T GetStatic<T>(string fieldName)
 		{
@@ -68,11 +62,10 @@ namespace UnityEngine
 			object v = found[0] is FieldInfo ? ((FieldInfo)found[0]).GetValue(null) : ((PropertyInfo)found[0]).GetValue(null, null);
 			return Wrap<T>(v);
 		}
-		public void Dispose() { }
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject
 	{
-		public AndroidJavaClass(string className) : base((object)null, Find(className)) { }
+		public AndroidJavaClass(string className) : base(null, Find(className)) { }
 	}
 }

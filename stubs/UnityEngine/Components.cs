@@ -10,15 +10,9 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth, orthographicSize = 5f;
+		public float fieldOfView = 60f, depth, orthographicSize = 5f;
 		public bool orthographic;
 		public Rect rect = new Rect(0, 0, 1, 1);
-		public Color backgroundColor;
-		public int cullingMask = -1;
-		public static Camera main
-		{
-			get { foreach (GameObject go in Engine.Live()) if (go.activeInHierarchy && go.tag == "MainCamera" && go.camera != null && go.camera.enabled) return go.camera; return null; }
-		}
 		public Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); } }
 		public float aspect { get { Rect p = pixelRect; return p.height > 0 ? p.width / p.height : 1f; } }
 
@@ -41,44 +35,24 @@ namespace UnityEngine
 		}
 	}
 
-	public class GUIElement : Behaviour
-	{
-		public bool HitTest(Vector3 screenPosition) { return false; }
-	}
-	public sealed class GUILayer : Behaviour
-	{
-		public GUIElement HitTest(Vector3 screenPosition) { return null; }
-	}
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum TextAlignment { Left, Center, Right }
-	public sealed class GUIText : GUIElement
+	public sealed class GUILayer : Behaviour { }
+	public sealed class GUIText : Behaviour
 	{
 		public string text = "";
 		public Color color = Color.white;
 		public int fontSize;
-		public Font font;
-		public Material material = new Material();
-		public Vector2 pixelOffset;
-		public TextAnchor anchor;
-		public TextAlignment alignment;
 	}
-	public sealed class GUITexture : GUIElement
+	public sealed class GUITexture : Behaviour
 	{
 		public Texture texture;
 		public Color color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
-		public Rect pixelInset;
 	}
-	public class Font : Object { }
 	public static class GUI
 	{
-		public static Color color = Color.white;
-		public static int depth;
 		/// Stand-in only: the last texture DrawTexture drew, and where.
 		public static Texture drawnTexture;
 		public static Rect drawnRect;
 		public static void DrawTexture(Rect position, Texture image) { drawnRect = position; drawnTexture = image; }
-		public static void Label(Rect position, string text) { }
-		public static bool Button(Rect position, string text) { return false; }
 	}
 
 	public class Texture : Object
@@ -90,18 +64,11 @@ namespace UnityEngine
 	}
 	public enum FilterMode { Point, Bilinear, Trilinear }
 	public enum TextureWrapMode { Repeat, Clamp }
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
 	public class Texture2D : Texture
 	{
 		Color[] pixels;
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
-		{
-			Resize(width, height);
-			this.format = format;
-		}
-		public TextureFormat format;
+		public Texture2D(int width, int height) { Resize(width, height); }
 		public bool Resize(int width, int height)
 		{
 			base.width = width;
@@ -112,12 +79,6 @@ namespace UnityEngine
 		public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
 		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-		{
-			Color[] block = new Color[blockWidth * blockHeight];
-			for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) block[j * blockWidth + i] = GetPixel(x + i, y + j);
-			return block;
-		}
 		public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
 		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
 		{
@@ -205,15 +166,13 @@ namespace UnityEngine
 	{
 		readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 		readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
-		public Texture mainTexture;
 		public Material() { }
-		public Material(Material source) { if (source != null) { foreach (var kv in source.colors) colors[kv.Key] = kv.Value; foreach (var kv in source.offsets) offsets[kv.Key] = kv.Value; mainTexture = source.mainTexture; } }
+		public Material(Material source) { if (source != null) { foreach (var kv in source.colors) colors[kv.Key] = kv.Value; foreach (var kv in source.offsets) offsets[kv.Key] = kv.Value; } }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Color GetColor(string propertyName) { Color c; return colors.TryGetValue(propertyName, out c) ? c : Color.white; }
 		public void SetColor(string propertyName, Color color) { colors[propertyName] = color; }
 		public Vector2 GetTextureOffset(string propertyName) { Vector2 v; return offsets.TryGetValue(propertyName, out v) ? v : Vector2.zero; }
 		public void SetTextureOffset(string propertyName, Vector2 offset) { offsets[propertyName] = offset; }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 	}
 
 	public class Renderer : Component
@@ -232,14 +191,9 @@ namespace UnityEngine
 	{
 		public Vector3[] positions = new Vector3[2];
 		public float startWidth, endWidth;
-		public bool useWorldSpace = true;
-		public void SetVertexCount(int count) { Array.Resize(ref positions, count); }
 		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-		public void SetColors(Color start, Color end) { }
 	}
-	public class Mesh : Object { public Vector3[] vertices = new Vector3[0]; public Vector2[] uv = new Vector2[0]; public int[] triangles = new int[0]; }
-	public sealed class MeshFilter : Component { public Mesh mesh, sharedMesh; }
 
 	public sealed class AudioClip : Object
 	{
@@ -249,8 +203,8 @@ namespace UnityEngine
 	public sealed class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f;
-		public bool mute, loop, playOnAwake = true;
+		public float volume = 1f;
+		public bool mute, loop;
 		float startedAt = -1f;
 		/// Stand-in only: every clip this source sounded, in order (Play and PlayOneShot).
 		public readonly List<AudioClip> played = new List<AudioClip>();
@@ -260,28 +214,23 @@ namespace UnityEngine
 		}
 		public float time { get { return isPlaying ? Time.unscaledTime - startedAt : 0f; } }
 		public void Play() { startedAt = Time.unscaledTime; played.Add(clip); }
-		public void Play(ulong delay) { Play(); }
 		public void Stop() { startedAt = -1f; }
-		public void Pause() { startedAt = -1f; }
 		public void PlayOneShot(AudioClip clip) { played.Add(clip); }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { played.Add(clip); }
 	}
-	public sealed class AudioListener : Behaviour { public static float volume = 1f; }
 
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2, ClampForever = 8 }
 
 	public sealed class AnimationClip : Object
 	{
-		public float length, frameRate = 30f;
+		public float length;
 		public WrapMode wrapMode;
 	}
 	public sealed class AnimationState
 	{
-		internal Animation owner;
 		public AnimationClip clip { get; internal set; }
 		public string name { get; internal set; }
-		public float time, speed = 1f, weight;
+		public float time, speed = 1f;
 		public bool enabled;
 		public WrapMode wrapMode;
 		public float length { get { return clip != null ? clip.length : 0f; } }
@@ -289,12 +238,10 @@ namespace UnityEngine
 		public static implicit operator bool(AnimationState s) { return s != null; }
 	}
 
-	// Holds clips and their states by name; playing states move by speed each frame.
+	// Holds clips and their states by name; playing states move by speed each frame, by their clip's wrap mode.
 	public sealed class Animation : Behaviour, IEnumerable
 	{
 		public AnimationClip clip;
-		public bool playAutomatically = true;
-		public WrapMode wrapMode;
 		List<AnimationState> states = new List<AnimationState>();
 		/// Stand-in only: the times Sample was called, so a pose can be seen.
 		public int sampled;
@@ -306,7 +253,7 @@ namespace UnityEngine
 		{
 			if (clip == null) return;
 			RemoveClip(newName);
-			states.Add(new AnimationState { owner = this, clip = clip, name = newName, wrapMode = clip.wrapMode });
+			states.Add(new AnimationState { clip = clip, name = newName, wrapMode = clip.wrapMode });
 		}
 		public void RemoveClip(string clipName) { states.RemoveAll(s => s.name == clipName); }
 		public void RemoveClip(AnimationClip clip) { states.RemoveAll(s => s.clip == clip); }
@@ -321,10 +268,8 @@ namespace UnityEngine
 			foreach (AnimationState o in states) if (o != s) { o.enabled = false; o.time = 0f; }
 			if (!s.enabled) s.time = s.speed < 0 ? s.length : 0f;
 			s.enabled = true;
-			s.weight = 1f;
 			return true;
 		}
-		public bool Play(string name, PlayMode mode) { return Play(name); }
 		public void CrossFade(string name) { Play(name); }
 		public void CrossFade(string name, float fadeLength) { Play(name); }
 		public void Stop() { foreach (AnimationState s in states) { s.enabled = false; s.time = 0f; } }
@@ -346,36 +291,29 @@ namespace UnityEngine
 				{
 					if (!s.enabled) continue;
 					s.time += dt * s.speed;
-					WrapMode mode = s.wrapMode != WrapMode.Default ? s.wrapMode : a.wrapMode;
-					if (mode == WrapMode.Loop && s.length > 0f) s.time = Mathf.Repeat(s.time, s.length);
-					else if (mode != WrapMode.ClampForever && (s.time > s.length || s.time < 0f)) { s.enabled = false; s.time = 0f; }
+					if (s.wrapMode == WrapMode.Loop && s.length > 0f) s.time = Mathf.Repeat(s.time, s.length);
+					else if (s.wrapMode != WrapMode.ClampForever && (s.time > s.length || s.time < 0f)) { s.enabled = false; s.time = 0f; }
 				}
 			}
 		}
 		internal void CopyStates()
 		{
 			List<AnimationState> copy = new List<AnimationState>();
-			foreach (AnimationState s in states) copy.Add(new AnimationState { owner = this, clip = s.clip, name = s.name, time = s.time, speed = s.speed, wrapMode = s.wrapMode, enabled = s.enabled });
+			foreach (AnimationState s in states) copy.Add(new AnimationState { clip = s.clip, name = s.name, time = s.time, speed = s.speed, wrapMode = s.wrapMode, enabled = s.enabled });
 			states = copy;
 		}
 	}
 
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
 	public sealed class Rigidbody : Component
 	{
-		public Vector3 velocity, angularVelocity;
+		public Vector3 velocity;
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public bool isKinematic, useGravity = true;
-		public float mass = 1f, drag, angularDrag = 0.05f;
-		public void AddForce(Vector3 force) { velocity += force / mass * Time.fixedDeltaTime; }
-		public void AddForce(Vector3 force, ForceMode mode) { velocity += mode == ForceMode.Impulse ? force / mass : mode == ForceMode.VelocityChange ? force : force / mass * Time.fixedDeltaTime; }
 	}
 	public class Collider : Component
 	{
 		public bool enabled = true, isTrigger;
 		public Vector3 center;
-		public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
 		internal virtual float Radius { get { return 0.5f; } }
 		internal float WorldRadius { get { Vector3 s = transform.lossyScale; return Radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z))); } }
 		internal Vector3 WorldCenter { get { return transform.TransformPoint(center); } }
@@ -386,24 +324,16 @@ namespace UnityEngine
 		public float radius = 0.5f;
 		internal override float Radius { get { return radius; } }
 	}
-	public sealed class BoxCollider : Collider
-	{
-		public Vector3 size = Vector3.one;
-		internal override float Radius { get { return Mathf.Max(size.x, Mathf.Max(size.y, size.z)) * 0.5f; } }
-	}
 
 	public struct RaycastHit
 	{
-		public Vector3 point, normal;
-		public float distance;
+		public Vector3 point;
 		public Collider collider { get; internal set; }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 
 	public static class Physics
 	{
-		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 		static List<Collider> Colliders()
 		{
 			List<Collider> list = new List<Collider>();
@@ -434,11 +364,10 @@ namespace UnityEngine
 				if (c is MonoBehaviour && !go.destroyed) Engine.Send(c, "OnTriggerEnter", other);
 		}
 
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
 		{
 			hitInfo = new RaycastHit();
-			float best = distance;
+			float best = Mathf.Infinity;
 			bool hit = false;
 			foreach (Collider c in Colliders())
 			{
@@ -450,12 +379,10 @@ namespace UnityEngine
 				if (t < 0f || t > best) continue;
 				best = t;
 				hit = true;
-				Vector3 p = ray.GetPoint(t);
-				hitInfo = new RaycastHit { point = p, distance = t, normal = (p - c.WorldCenter).normalized, collider = c };
+				hitInfo = new RaycastHit { point = ray.GetPoint(t), collider = c };
 			}
 			return hit;
 		}
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { RaycastHit h; return Raycast(new Ray(origin, direction), out h, distance); }
 	}
 }
 namespace UnityEngine

@@ -14,7 +14,6 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
-		internal string methodName;
 		internal bool done;
 		internal int wait;          // 0 next frame, 1 seconds, 2 fixed step, 3 end of frame, 4 another coroutine
 		internal float until;
@@ -63,13 +62,13 @@ namespace UnityEngine
 			object result;
 			try { result = m.Invoke(c, m.GetParameters().Length == 0 ? null : new object[] { arg }); }
 			catch (TargetInvocationException e) { Host.Fail(e.InnerException); return true; }
-			if (result is IEnumerator) StartCoroutine((MonoBehaviour)c, (IEnumerator)result, name);
+			if (result is IEnumerator) StartCoroutine((MonoBehaviour)c, (IEnumerator)result);
 			return true;
 		}
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
-			Coroutine co = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+			Coroutine co = new Coroutine { owner = owner, routine = routine };
 			if (!owner.gameObject.activeInHierarchy) { Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!"); co.done = true; return co; }
 			coroutines.Add(co);
 			Step(co);
@@ -111,21 +110,9 @@ namespace UnityEngine
 			coroutines.RemoveAll(co => co.done);
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, string methodName = null)
+		internal static void StopCoroutines(Component owner)
 		{
-			foreach (Coroutine co in coroutines)
-				if (co.owner == owner && (methodName == null || co.methodName == methodName)) co.done = true;
-		}
-		static void StopCoroutines(Behaviour b) { if (b is MonoBehaviour) StopCoroutines((MonoBehaviour)b); }
-
-		internal static IEnumerator InvokeLater(MonoBehaviour owner, string methodName, float time, float repeat)
-		{
-			yield return new WaitForSeconds(time);
-			do
-			{
-				Send(owner, methodName);
-				if (repeat >= 0f) yield return new WaitForSeconds(repeat);
-			} while (repeat >= 0f);
+			foreach (Coroutine co in coroutines) if (co.owner == owner) co.done = true;
 		}
 
 		static List<MonoBehaviour> Scripts(bool needStarted)
@@ -168,7 +155,6 @@ namespace UnityEngine
 			}
 			Time.time = frameStart + scaled;
 			Time.deltaTime = scaled;
-			Time.frameCount = frameCount;
 			Network.Pump();
 			foreach (MonoBehaviour m in Scripts(false))
 				if (!m.started && !m.destroyed && m.enabled && m.gameObject.activeInHierarchy) { m.started = true; Send(m, "Start"); }
@@ -206,25 +192,25 @@ namespace UnityEngine
 			{
 				Component c = (Component)obj;
 				if (c is Transform) { DestroyNow(c.gameObject); return; }
-				if (c is Behaviour && ((Behaviour)c).enabled && c.awoken && c.gameObject.live) Send(c, "OnDisable");
-				if (c.awoken && c.gameObject.live) Send(c, "OnDestroy");
-				if (c is MonoBehaviour) StopCoroutines((MonoBehaviour)c);
-				c.destroyed = true;
+				TearDown(c, c.gameObject.live);
 				c.gameObject.components.Remove(c);
 				return;
 			}
 			bool wasLive = go.live;
 			foreach (Transform child in go.transform.Children()) DestroyNow(child.gameObject);
-			foreach (Component c in go.components.ToArray())
-			{
-				if (wasLive && c is Behaviour && ((Behaviour)c).enabled && c.awoken) Send(c, "OnDisable");
-				if (wasLive && c.awoken) Send(c, "OnDestroy");
-				if (c is MonoBehaviour) StopCoroutines((MonoBehaviour)c);
-				c.destroyed = true;
-			}
+			foreach (Component c in go.components.ToArray()) TearDown(c, wasLive);
 			go.destroyed = true;
 			go.transform.SetParentRaw(null);
 			objects.Remove(go);
+		}
+
+		// OnDisable and OnDestroy for a component that woke on a live object, then its coroutines stop.
+		static void TearDown(Component c, bool wasLive)
+		{
+			if (wasLive && c is Behaviour && ((Behaviour)c).enabled && c.awoken) Send(c, "OnDisable");
+			if (wasLive && c.awoken) Send(c, "OnDestroy");
+			StopCoroutines(c);
+			c.destroyed = true;
 		}
 
 		internal static void Reset()

@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -53,7 +52,7 @@ namespace UnityEngine
 			List<Behaviour> wasOn = value ? null : EnabledBehaviours();
 			selfActive = value;
 			if (value) Activated();
-			else foreach (Behaviour b in wasOn) { if (b is MonoBehaviour) Engine.StopCoroutines((MonoBehaviour)b); Engine.Send(b, "OnDisable"); }
+			else foreach (Behaviour b in wasOn) { Engine.StopCoroutines(b); Engine.Send(b, "OnDisable"); }
 		}
 
 		List<Behaviour> EnabledBehaviours()
@@ -103,46 +102,21 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in components) if (c.GetType().Name == type && !c.destroyed) return c;
-			return null;
-		}
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> list = components.FindAll(c => type.IsInstanceOfType(c) && !c.destroyed);
-			Array a = Array.CreateInstance(type, list.Count);
-			for (int i = 0; i < list.Count; i++) a.SetValue(list[i], i);
-			return (Component[])a;
-		}
-		public T[] GetComponents<T>() where T : Component { return (T[])GetComponents(typeof(T)); }
-		public T GetComponentInChildren<T>() where T : Component
-		{
-			foreach (Transform t in ownTransform.Hierarchy())
-				if (t.gameObject.activeInHierarchy) { T c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
-			return null;
-		}
 		public T[] GetComponentsInChildren<T>() where T : Component
 		{
 			List<T> list = new List<T>();
-			foreach (Transform t in ownTransform.Hierarchy()) list.AddRange(t.gameObject.GetComponents<T>());
+			foreach (Transform t in ownTransform.Hierarchy())
+				foreach (Component c in t.gameObject.components) if (c is T && !c.destroyed) list.Add((T)c);
 			return list.ToArray();
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		public void SendMessage(string methodName, SendMessageOptions options)
 		{
 			bool received = false;
 			foreach (Component c in components.ToArray())
-				if (c is MonoBehaviour && !c.destroyed) received |= Engine.Send(c, methodName, value);
+				if (c is MonoBehaviour && !c.destroyed) received |= Engine.Send(c, methodName);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			foreach (Transform t in ownTransform.Hierarchy()) t.gameObject.SendMessage(methodName, null, SendMessageOptions.DontRequireReceiver);
 		}
 
 		public static GameObject Find(string name)
@@ -156,11 +130,6 @@ namespace UnityEngine
 				for (int i = path.Length - 2; i >= 0 && ok; i--) { t = t.parent; ok = t != null && t.name == path[i]; }
 				if (ok) return go;
 			}
-			return null;
-		}
-		public static GameObject FindWithTag(string tag)
-		{
-			foreach (GameObject go in Engine.Live()) if (go.activeInHierarchy && go.tag == tag) return go;
 			return null;
 		}
 		public bool CompareTag(string tag) { return this.tag == tag; }
@@ -197,15 +166,7 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) { return attachedTo.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return attachedTo.GetComponent<T>(); }
-		public Component GetComponent(string type) { return attachedTo.GetComponent(type); }
-		public Component[] GetComponents(Type type) { return attachedTo.GetComponents(type); }
-		public T[] GetComponents<T>() where T : Component { return attachedTo.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() where T : Component { return attachedTo.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return attachedTo.GetComponentsInChildren<T>(); }
-		public void SendMessage(string methodName) { attachedTo.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { attachedTo.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { attachedTo.SendMessage(methodName, value, options); }
-		public void SendMessage(string methodName, SendMessageOptions options) { attachedTo.SendMessage(methodName, null, options); }
 		public bool CompareTag(string tag) { return attachedTo.tag == tag; }
 
 		public Rigidbody rigidbody { get { return attachedTo.rigidbody; } }
@@ -243,21 +204,7 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool started;
-		public bool useGUILayout = true;
-
-		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			MethodInfo m = Engine.Method(GetType(), methodName);
-			IEnumerator routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new object[] { value });
-			return Engine.StartCoroutine(this, routine, methodName);
-		}
-		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
+		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
-		public void Invoke(string methodName, float time) { StartCoroutine(Engine.InvokeLater(this, methodName, time, -1f)); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { StartCoroutine(Engine.InvokeLater(this, methodName, time, repeatRate)); }
-		public void CancelInvoke() { Engine.StopCoroutines(this, "Invoke"); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

@@ -34,7 +34,6 @@ namespace UnityEngine
 			Time.time = Time.unscaledTime = Time.levelLoadTime = 0f;
 			Time.deltaTime = 0f;
 			Time.timeScale = 1f;
-			Time.frameCount = 0;
 			Application.platform = platform;
 			Application.isPlaying = true;
 			Application.loadedLevel = 0;
@@ -42,8 +41,8 @@ namespace UnityEngine
 			Screen.width = 1280;
 			Screen.height = 720;
 			Input.touchList.Clear();
-			Input.held.Clear(); Input.down.Clear(); Input.up.Clear(); Input.axes.Clear();
-			Input.buttons = new bool[3]; Input.buttonsBefore = new bool[3];
+			Input.held.Clear(); Input.down.Clear(); Input.axes.Clear();
+			Input.buttons = new bool[3];
 			Input.mousePosition = Vector3.zero;
 			PlayerPrefs.Forget();
 			onLevelLoad = null;
@@ -101,7 +100,7 @@ namespace UnityEngine
 		/// Presses a key for this frame (down now, held until KeyUp).
 		public static void KeyDown(KeyCode key) { Input.held.Add(key); Input.down.Add(key); }
 		/// Releases a key.
-		public static void KeyUp(KeyCode key) { Input.held.Remove(key); Input.up.Add(key); }
+		public static void KeyUp(KeyCode key) { Input.held.Remove(key); }
 		/// Sets an axis for GetAxis.
 		public static void Axis(string name, float value) { Input.axes[name] = value; }
 

@@ -38,7 +38,6 @@ namespace UnityEngine
 		internal int id;            // 0 for a scene view, which the server owns
 		internal int ownerIndex;
 		public bool isMine { get { return ownerIndex == Network.player.index; } }
-		public NetworkPlayer owner { get { return Network.Player(ownerIndex); } }
 		public static NetworkViewID unassigned { get { return new NetworkViewID(); } }
 		public static bool operator ==(NetworkViewID a, NetworkViewID b) { return a.id == b.id && a.ownerIndex == b.ownerIndex; }
 		public static bool operator !=(NetworkViewID a, NetworkViewID b) { return !(a == b); }
@@ -56,10 +55,8 @@ namespace UnityEngine
 
 	public sealed class NetworkView : Behaviour
 	{
-		public Component observed;
 		public NetworkViewID viewID;
 		public bool isMine { get { return viewID.isMine; } }
-		public NetworkPlayer owner { get { return viewID.owner; } }
 		public int group;
 
 		public void RPC(string name, RPCMode mode, params object[] args) { Network.Send(this, name, (int)mode, -1, args); }

@@ -12,9 +12,7 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; }
 		public static float fixedDeltaTime = 0.02f;
 		public static float timeScale = 1f;
-		public static int frameCount { get; internal set; }
 		public static float unscaledTime { get; internal set; }
-		public static float realtimeSinceStartup { get { return unscaledTime; } }
 		internal static float levelLoadTime;
 		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
 	}
@@ -36,29 +34,22 @@ namespace UnityEngine
 	public static class Input
 	{
 		internal static List<Touch> touchList = new List<Touch>();
-		internal static HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-		internal static bool[] buttons = new bool[3], buttonsBefore = new bool[3];
+		internal static HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
+		internal static bool[] buttons = new bool[3];
 		internal static Dictionary<string, float> axes = new Dictionary<string, float>();
 		public static Vector3 mousePosition { get; internal set; }
-		public static bool multiTouchEnabled = true;
 
 		public static int touchCount { get { return touchList.Count; } }
 		public static Touch[] touches { get { return touchList.ToArray(); } }
 		public static Touch GetTouch(int index) { return touchList[index]; }
 		public static bool GetMouseButton(int button) { return buttons[button]; }
-		public static bool GetMouseButtonDown(int button) { return buttons[button] && !buttonsBefore[button]; }
-		public static bool GetMouseButtonUp(int button) { return !buttons[button] && buttonsBefore[button]; }
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 		public static float GetAxis(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
-		public static bool anyKeyDown { get { return down.Count > 0; } }
 
 		internal static void EndFrame()
 		{
 			down.Clear();
-			up.Clear();
-			Array.Copy(buttons, buttonsBefore, 3);
 			for (int i = touchList.Count - 1; i >= 0; i--)
 			{
 				Touch t = touchList[i];
@@ -74,9 +65,8 @@ namespace UnityEngine
 	{
 		public static int width { get; internal set; }
 		public static int height { get; internal set; }
-		public static bool fullScreen;
 		public static int sleepTimeout;
-		public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; fullScreen = fullscreen; }
+		public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; }
 	}
 
 	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
@@ -86,10 +76,7 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get; internal set; }
 		public static bool isPlaying { get; internal set; }
 		public static int loadedLevel { get; internal set; }
-		public static bool isEditor { get { return platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor; } }
 		public static string dataPath { get; internal set; }
-		public static int targetFrameRate = -1;
-		public static bool runInBackground;
 		public static void LoadLevel(int index) { Engine.levelToLoad = index; }
 		public static void Quit() { Host.quitRequested = true; Debug.Log("Application.Quit"); }
 		public static void OpenURL(string url) { Host.openedURLs.Add(url); Debug.Log("Application.OpenURL " + url); }
@@ -100,7 +87,6 @@ namespace UnityEngine
 		public static string deviceName { get { return Environment.MachineName; } }
 		public static string deviceModel { get { return Environment.OSVersion.ToString(); } }
 		public static string deviceUniqueIdentifier { get { return (Environment.MachineName + Environment.UserName).GetHashCode().ToString("x8"); } }
-		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
 	}
 
 	public static class PlayerPrefs
@@ -127,13 +113,9 @@ namespace UnityEngine
 
 		public static void SetInt(string key, int value) { Values[key] = value; }
 		public static void SetFloat(string key, float value) { Values[key] = value; }
-		public static void SetString(string key, string value) { Values[key] = value; }
 		public static int GetInt(string key, int defaultValue = 0) { object v; return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
 		public static float GetFloat(string key, float defaultValue = 0f) { object v; return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); }
-		public static void DeleteAll() { Values.Clear(); }
 		public static void Save()
 		{
 			if (Host.prefsPath == null) return;
@@ -149,9 +131,5 @@ namespace UnityEngine
 		public static void Log(object message) { Host.Write("", message); }
 		public static void LogWarning(object message) { Host.Write("Warning: ", message); }
 		public static void LogError(object message) { Host.Write("Error: ", message); }
-		public static void LogException(Exception e) { Host.Write("Exception: ", e); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void Break() { }
 	}
 }
