@@ -37,6 +37,20 @@ public static class FirstScene
 		return slide;
 	}
 
+	public static SimplePopUp PopUp(string name, GameObject parent)
+	{
+		SimplePopUp popUp = Node(name, parent).AddComponent<SimplePopUp>();
+		popUp.text = popUp.gameObject.AddComponent<GUIText>();
+		popUp.yes = Button<HUIButton>("Yes", popUp.gameObject, -200, -100);
+		popUp.no = Button<HUIButton>("No", popUp.gameObject, 200, -100);
+		popUp.ok = Button<HUIButton>("OK", popUp.gameObject, 0, -100);
+		popUp.restart = Button<HUIButton>("Restart", popUp.gameObject, -300, -200);
+		popUp.resume = Button<HUIButton>("Resume", popUp.gameObject, 0, -200);
+		popUp.quit = Button<HUIButton>("Quit", popUp.gameObject, 300, -200);
+		foreach (HUIButton b in popUp.GetComponentsInChildren<HUIButton>()) b.workingAtPasue = true;
+		return popUp;
+	}
+
 	public static void Build()
 	{
 		GameObject managers = Node("Managers", null);
@@ -74,15 +88,7 @@ public static class FirstScene
 		menu.exitButton = Button<HUIButton>("Exit", menu.gameObject, 300, 250);
 		foreach (HUIButton b in new HUIButton[] { menu.vibrationButton, menu.licenseButton, menu.exitButton }) b.workingAtPasue = true;
 
-		SimplePopUp popUp = root.popUp = Node("PopUp", gui).AddComponent<SimplePopUp>();
-		popUp.text = popUp.gameObject.AddComponent<GUIText>();
-		popUp.yes = Button<HUIButton>("Yes", popUp.gameObject, -200, -100);
-		popUp.no = Button<HUIButton>("No", popUp.gameObject, 200, -100);
-		popUp.ok = Button<HUIButton>("OK", popUp.gameObject, 0, -100);
-		popUp.restart = Button<HUIButton>("Restart", popUp.gameObject, -300, -200);
-		popUp.resume = Button<HUIButton>("Resume", popUp.gameObject, 0, -200);
-		popUp.quit = Button<HUIButton>("Quit", popUp.gameObject, 300, -200);
-		foreach (HUIButton b in popUp.GetComponentsInChildren<HUIButton>()) b.workingAtPasue = true;
+		root.popUp = PopUp("PopUp", gui);
 
 		GameObject title = Node("Title", null);
 		title.AddComponent<TitleManager>().titleScreen = title.AddComponent<GUITexture>();

@@ -115,27 +115,13 @@ public class LobbyTests
 		scene.SetActive(true);
 	}
 
-	static SimplePopUp PopUp(string name, GameObject parent)
-	{
-		SimplePopUp popUp = Node(name, parent).AddComponent<SimplePopUp>();
-		popUp.text = popUp.gameObject.AddComponent<GUIText>();
-		popUp.yes = Button("Yes", popUp.gameObject, -200, -100);
-		popUp.no = Button("No", popUp.gameObject, 200, -100);
-		popUp.ok = Button("OK", popUp.gameObject, 0, -100);
-		popUp.restart = Button("Restart", popUp.gameObject, -300, -200);
-		popUp.resume = Button("Resume", popUp.gameObject, 0, -200);
-		popUp.quit = Button("Quit", popUp.gameObject, 300, -200);
-		foreach (HUIButton b in popUp.GetComponentsInChildren<HUIButton>()) b.workingAtPasue = true;
-		return popUp;
-	}
-
 	// GUIRoot's quit screen, stored inactive in the first scene: a yes/no pop-up and a match pop-up with sliders.
 	static HUIQuitBanner QuitBanner()
 	{
 		GameObject quit = GUIRoot.instance.quit;
 		HUIQuitBanner banner = quit.AddComponent<HUIQuitBanner>();
-		banner.popUpBase = PopUp("Exit PopUp", quit);
-		GameObject match = (banner.settingAndQuitPopUpBase = PopUp("Match PopUp", quit)).gameObject;
+		banner.popUpBase = FirstScene.PopUp("Exit PopUp", quit);
+		GameObject match = (banner.settingAndQuitPopUpBase = FirstScene.PopUp("Match PopUp", quit)).gameObject;
 		banner.bgmSlideBar = FirstScene.SlideBar("BGM", match, 100);
 		banner.sfxSlideBar = FirstScene.SlideBar("SFX", match, 0);
 		banner.vibrationButton = FirstScene.Button<HUIOnOffSwitch>("Vibration", match, 0, -100);
