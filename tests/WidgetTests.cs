@@ -48,6 +48,9 @@ public class WidgetTests
 		Assert.Equal(new byte[] { 137, 80, 78, 71, 0, 0, 0, 128, 0, 0, 0, 32 }, png.Take(4).Concat(png.Skip(16).Take(8)).ToArray());
 		Assert.Equal(new[] { "a[:::]64 32 0 0 0.5 1", "b[:::]32 32 0.515625 0 0.25 1" }, File.ReadAllLines(Path.Combine(dir, "ui.txt")));
 		Assert.Equal(Color.blue, maker.newTexture.GetPixel(66, 10));
+		MemoryStream rows = new MemoryStream();
+		using (var inflate = new System.IO.Compression.DeflateStream(new MemoryStream(png, 43, (png[35] << 8 | png[36]) - 6), System.IO.Compression.CompressionMode.Decompress)) inflate.CopyTo(rows);
+		Assert.Equal(new byte[] { 0, 0, 255, 255 }, rows.ToArray().Skip((31 - 10) * 513 + 1 + 66 * 4).Take(4).ToArray());
 	}
 
 	[Fact]
@@ -185,6 +188,25 @@ public class WidgetTests
 		Texture2D cover = (Texture2D)GUI.drawnTexture;
 		Assert.Equal(new Rect(960, 540, 128, 72), GUI.drawnRect);
 		Assert.Equal(new[] { Color.clear, Color.red, Color.red, Color.clear }, new[] { cover.GetPixel(6, 6), cover.GetPixel(1, 6), cover.GetPixel(6, 1), cover.GetPixel(7, 7) });
+	}
+
+	[Fact]
+	public void TouchButtonPressesByMouseInsideItsRectOffAndroid()
+	{
+		Reset();
+		TouchButton button = Make<TouchButton>("Kick");
+		button.buttonImg = Gui("Up", 0.5f, 0.5f, 0.2f, 0.2f);
+		button.pressedImg = Gui("Down", 0.5f, 0.5f, 0.2f, 0.2f);
+		Host.Frame();
+		Host.Mouse(new Vector2(100, 100));
+		Host.Frame();
+		Assert.False(button.pressed);
+		Host.Mouse(new Vector2(Screen.width / 2, Screen.height / 2));
+		Host.Frame();
+		Assert.True(button.pressed && button.pressedImg.gameObject.activeSelf);
+		Host.Mouse(new Vector2(Screen.width / 2, Screen.height / 2), 0, false);
+		Host.Frame();
+		Assert.True(!button.pressed && button.buttonImg.gameObject.activeSelf && button.pressCount == 1 && button.releaseCount == 1);
 	}
 
 	[Fact]
