@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Builds what the first scene holds, as the editor would: the persistent managers, GUIRoot with its
-/// camera, settings menu and pop-up, and the title. Objects are built inactive, their inspector
+/// camera, settings menu, pop-up and quit banner, and the title. Objects are built inactive, their inspector
 /// fields set, then switched on, so Awake sees the fields as Unity's loader would.
 /// </summary>
 public static class FirstScene
@@ -78,7 +78,6 @@ public static class FirstScene
 		root.guiView.gameObject.AddComponent<GUILayer>();
 		root.splash = Node("Splash", gui);
 		root.pause = Node("Pause", gui);
-		root.quit = Node("Quit", gui);
 
 		SettingManager menu = root.menu = Node("Settings", gui).AddComponent<SettingManager>();
 		menu.bgmSlideBar = SlideBar("BGM", menu.gameObject, 100);
@@ -89,6 +88,18 @@ public static class FirstScene
 		foreach (HUIButton b in new HUIButton[] { menu.vibrationButton, menu.licenseButton, menu.exitButton }) b.workingAtPasue = true;
 
 		root.popUp = PopUp("PopUp", gui);
+
+		// The quit screen, stored inactive: a yes/no pop-up, and a match pop-up with sliders and the vibration switch.
+		GameObject quit = root.quit = Node("Quit", gui);
+		HUIQuitBanner banner = quit.AddComponent<HUIQuitBanner>();
+		banner.popUpBase = PopUp("Exit PopUp", quit);
+		GameObject match = (banner.settingAndQuitPopUpBase = PopUp("Match PopUp", quit)).gameObject;
+		banner.bgmSlideBar = SlideBar("BGM", match, 100);
+		banner.sfxSlideBar = SlideBar("SFX", match, 0);
+		banner.vibrationButton = Button<HUIOnOffSwitch>("Vibration", match, 0, -100);
+		banner.vibrationButton.workingAtPasue = true;
+		match.SetActive(false);
+		quit.SetActive(false);
 
 		GameObject title = Node("Title", null);
 		title.AddComponent<TitleManager>().titleScreen = title.AddComponent<GUITexture>();

@@ -115,21 +115,6 @@ public class LobbyTests
 		scene.SetActive(true);
 	}
 
-	// GUIRoot's quit screen, stored inactive in the first scene: a yes/no pop-up and a match pop-up with sliders.
-	static HUIQuitBanner QuitBanner()
-	{
-		GameObject quit = GUIRoot.instance.quit;
-		HUIQuitBanner banner = quit.AddComponent<HUIQuitBanner>();
-		banner.popUpBase = FirstScene.PopUp("Exit PopUp", quit);
-		GameObject match = (banner.settingAndQuitPopUpBase = FirstScene.PopUp("Match PopUp", quit)).gameObject;
-		banner.bgmSlideBar = FirstScene.SlideBar("BGM", match, 100);
-		banner.sfxSlideBar = FirstScene.SlideBar("SFX", match, 0);
-		banner.vibrationButton = FirstScene.Button<HUIOnOffSwitch>("Vibration", match, 0, -100);
-		banner.vibrationButton.workingAtPasue = true;
-		match.SetActive(false);
-		return banner;
-	}
-
 	// The smallest objects a combo state's pass and fail run on: a local user's player, its combo system and sound.
 	static ComboState Combo()
 	{
@@ -309,7 +294,7 @@ public class LobbyTests
 	public void QuitBannerAsksInTheLobbyAndOffersRestartResumeQuitInAMatch()
 	{
 		Lobby();
-		HUIQuitBanner banner = QuitBanner();
+		HUIQuitBanner banner = GUIRoot.instance.quit.GetComponent<HUIQuitBanner>();
 		GameManager game = GameManager.instance;
 		Escape();
 		Assert.True(GUIRoot.instance.quitShowing && banner.popUpBase.yes.gameObject.activeSelf);
@@ -456,6 +441,18 @@ public class LobbyTests
 		Assert.True(result.youLose.activeSelf && !result.youWin.activeSelf);
 		Click(At(300, -300));
 		Assert.Equal(3, Application.loadedLevel);
+		Assert.Empty(Host.exceptions);
+
+		// Quitting writes the new best, and the next start shows it.
+		string prefs = Host.prefsPath;
+		Escape();
+		Click(At(-200, -100));
+		Assert.True(Host.quitRequested);
+		Boot(RuntimePlatform.LinuxPlayer, prefs);
+		GameManager.instance.leftPlayerResult = new GameManager.GameResult { playScore = 10 };
+		GameManager.instance.LoadScene(5);
+		Host.Run(0.5f);
+		Assert.Equal("1300", ((ResultViewManager)Object.FindObjectOfType(typeof(ResultViewManager))).bsetScore.text);
 		Assert.Empty(Host.exceptions);
 	}
 

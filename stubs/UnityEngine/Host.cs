@@ -15,7 +15,7 @@ namespace UnityEngine
 		public static bool quitRequested;
 		/// Addresses given to Application.OpenURL.
 		public static List<string> openedURLs = new List<string>();
-		/// The file PlayerPrefs reads and Save writes (null keeps them in memory only).
+		/// The file PlayerPrefs reads, and Save and Application.Quit write (null keeps them in memory only).
 		public static string prefsPath;
 		/// The folder the copies of the game on this machine share to meet over multicast and Group Play (null: this copy alone).
 		public static string lanFolder;

@@ -78,7 +78,7 @@ namespace UnityEngine
 		public static int loadedLevel { get; internal set; }
 		public static string dataPath { get; internal set; }
 		public static void LoadLevel(int index) { Engine.levelToLoad = index; }
-		public static void Quit() { Host.quitRequested = true; Debug.Log("Application.Quit"); }
+		public static void Quit() { PlayerPrefs.Save(); Host.quitRequested = true; Debug.Log("Application.Quit"); }
 		public static void OpenURL(string url) { Host.openedURLs.Add(url); Debug.Log("Application.OpenURL " + url); }
 	}
 
