@@ -25,7 +25,9 @@ public class AnimationFrameViewer : MonoBehaviour {
 		}
 
 		// Frame count at 60 fps, rounded up: a 1.0 s clip gives 60 frames, numbered 0 to 59.
-		maxFrame = Mathf.CeilToInt(body[ "bodyAnimation" ].length / ( 1.0f / 60.0f) );
+		if( body && bodyAnimationClip ) {
+			maxFrame = Mathf.CeilToInt(body[ "bodyAnimation" ].length / ( 1.0f / 60.0f) );
+		}
 	}
 
 	void Update() {

@@ -67,7 +67,9 @@ public class AtlasMaker : MonoBehaviour {
 	public void CalculateSize () {
 		area = 0;
 		for( int i = 0; i < textures.Length; i++ ) {
-			area += textures[i].width * textures[i].height;
+			if( textures[i] != null ) {
+				area += textures[i].width * textures[i].height;
+			}
 		}
 		// Side of a square with the summed area, ignoring padding: two 256x256 textures give area
 		// 131072 and about 362.

@@ -141,7 +141,8 @@ public class BallAttack : MonoBehaviour {
             BallAttack targetBall = targetCollider.gameObject.GetComponent<BallAttack>();
 
             // A non-negative dot product means the two balls travel roughly the same way, so they
-            // bounce apart; opposite-facing balls of different owners destroy each other.
+            // bounce apart; opposite-facing balls of different owners destroy each other, once: the
+            // trigger also reaches the other ball, which is disabled by then.
             float directionToTarget = Vector3.Dot(targetBall.direction, direction);
 
             if (directionToTarget >= 0)
@@ -158,7 +159,7 @@ public class BallAttack : MonoBehaviour {
                 collisionProjection = Vector3.Dot(targetBall.velocity, normalDirection) * 2.0f;
                 targetBall.velocity += collisionProjection * -normalDirection;
             }
-            else if (targetBall.ballOwner != ballOwner)
+            else if (targetBall.ballOwner != ballOwner && enabled)
             {
                 //Explode both
                 if (GameManager.instance.isNetworkPlay)
@@ -324,13 +325,13 @@ public class BallAttack : MonoBehaviour {
             {
                 BallAttack ball = node.Value;
 
-                // Every ball visited, not only the match, is released from both counters before
-                // the ID check.
-                GameManager.instance.leftPlayer.counterSystem.DeactiveCounter(ball);
-                GameManager.instance.rightPlayer.counterSystem.DeactiveCounter(ball);
-
                 if (ball != null && ball.ballID == ballID)
                 {
+                    // Only the matching ball is released from both counters; balls still in flight
+                    // keep theirs.
+                    GameManager.instance.leftPlayer.counterSystem.DeactiveCounter(ball);
+                    GameManager.instance.rightPlayer.counterSystem.DeactiveCounter(ball);
+
                     Debug.Log("BallAttack : DestroyBall : id = " + ballID + ", " + ball.gameObject);
                     ballBank.Remove(node);
                     if (GameManager.instance.leftPlayer)

@@ -65,11 +65,12 @@ public class CameraControl : MonoBehaviour {
         }
         else
         {
-            // Zero or negative speed snaps at once; bumping the ID still ends any blend in
-            // progress.
+            // Zero or negative speed snaps at once, mirrored for the flipped side as a blend
+            // would be; bumping the ID still ends any blend in progress.
             transactionID += 1;
             this.transform.localPosition = targetSetting.cameraSetting.transform.localPosition;
             this.transform.localRotation = targetSetting.cameraSetting.transform.localRotation;
+            if (flip) Flip();
             cameraBody.fieldOfView = source.fieldOfView;
         }
     }
@@ -167,10 +168,14 @@ public class CameraControl : MonoBehaviour {
                     }
                 }
 
-                deffered = null;
-                defferedOwner = null;
-                defferedSpeed = 1f;
-                defferedLock = false;
+                // A lock taken again above keeps the return view it saved.
+                if (!isLocked)
+                {
+                    deffered = null;
+                    defferedOwner = null;
+                    defferedSpeed = 1f;
+                    defferedLock = false;
+                }
             }
             else if (defferedOwner == owner)
             {

@@ -39,7 +39,7 @@ public class CameraManager : MonoBehaviour
 		}
 	}
 	
-	void Stat()
+	void Start()
 	{
 		enabled = false;
 	}
@@ -134,7 +134,7 @@ public class CameraManager : MonoBehaviour
 		if (isLocked)
 		{
 			// Only the lock owner releases it. Then the deferred request is applied, or else the
-			// stored local user setting.
+			// stored local user setting, whose lock the local user holds.
 			if (lockOwner == owner)
 			{
 				isLocked = false;
@@ -154,7 +154,7 @@ public class CameraManager : MonoBehaviour
 				{
 					if (userLock)
 					{
-						SetSplitWithLock(userSetting, userSpeed, owner);
+						SetSplitWithLock(userSetting, userSpeed, GameManager.instance.localUser);
 					}
 					else
 					{

@@ -9,8 +9,8 @@ public class ComboCountUI : MonoBehaviour {
     GameObject effect;
     GameObject previous;
     
-    // Use this for initialization
-	void Start () {
+    // Awake, not Start, so a first Show that activates the object already has the effect.
+	void Awake () {
         previous = null;
         effect = GlobalEffectBank.instance.effectComboCount;
 	}

@@ -93,12 +93,12 @@ public class ComboGuideNote : MonoBehaviour
             twinGuide.StartComboGuide(state);
         }
         associatedState = state;
-        // Time from animation start to impact; if impact comes before the start, endFrame is used
+        // Time from animation start to impact; if impact comes before the start, the end is used
         // instead.
         durationToImpact = associatedState.impactTime - associatedState.animationStartTime;
         if (durationToImpact < 0)
         {
-            durationToImpact = associatedState.endFrame - associatedState.animationStartTime;
+            durationToImpact = associatedState.animationEndTime - associatedState.animationStartTime;
         }
         repeatPhase = 0;
         this.enabled = true;

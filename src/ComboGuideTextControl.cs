@@ -127,6 +127,10 @@ public class ComboGuideTextControl : MonoBehaviour
 
     public void Show(InputManager.InputState state)
     {
+		// The face moved so far goes back to its base first, so a lowered face is never taken as
+		// a base below.
+		if (upAndDownTarget)
+			upAndDownTarget.position = originalPosition;
 		switch (state)
         {
             case InputManager.InputState.UP:

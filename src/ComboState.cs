@@ -332,13 +332,13 @@ public class ComboState : MonoBehaviour {
 				if(oneWayComboSelectedNode >= 0 && oneWayComboSelectedNode < nodes.Length) {
 					inputState = nodes[oneWayComboSelectedNode].input;
 				}
-			} else {
+			} else if(nodes.Length > 0) {
 				int x = Random.Range(0, nodes.Length);
 				inputState = nodes[x].input;
 			}
 		}
 		inputNow = false;
-		comboSystem.inputNow = true;
+		comboSystem.inputNow = false;
 
 		// Time is advanced by hand from GameManager.time rather than by the Animation component,
 		// whose speed is held at zero.
@@ -379,7 +379,7 @@ public class ComboState : MonoBehaviour {
 				if(!isShadowStarted) {
 					isShadowStarted = true;
 					if(player.animationShadow) {
-						player.animationShadow.duration = animationEndTime - currentFrame;
+						player.animationShadow.duration = animationEndTime - animationStartTime - currentTime;
 						player.animationShadow.StartShadow();
 					}
 				}

@@ -54,9 +54,11 @@ public class ComboSystem : MonoBehaviour {
             }
         }
 
-        // Only needed once per edit-mode refresh; setting updateCombo again has no effect until
-        // something re-enables this component.
-        enabled = false;
+        // In play the tree is built once, so the component stops here; in the editor it keeps
+        // running so that setting updateCombo again rebuilds.
+        if (Application.isPlaying) {
+            enabled = false;
+        }
     }
 
     public void SetCurrentState(ComboState state) {

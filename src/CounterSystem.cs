@@ -154,6 +154,10 @@ public class CounterSystem : MonoBehaviour {
                     int randomNumber = Random.Range(0, 100);
 
                     if (debugAlwaysCounter || randomNumber < currentPoropability) {
+                        // As for the user's catch, the other peers are told first.
+                        if (gameManager.isNetworkPlay) {
+                            player.networkView.RPC("TrapTheBall", RPCMode.Others, ball.ballID);
+                        }
                         TrapTheBall(ball.ballID);
                     }
 
@@ -369,10 +373,12 @@ public class CounterSystem : MonoBehaviour {
                         player.comboSystem.currentState.ChangeStateTo(player.feverDefenseFail);
                     }
 
-                    if (GlobalEffectBank.instance.effectGalaxyShieldFail) {
+                    if (player.galaxyShield) {
                         if (player.characterType == GlobalDictionary.CharacterType.ALIEN) {
-                            Instantiate(GlobalEffectBank.instance.effectAlienShieldFail, player.galaxyShield.transform.position, player.galaxyShield.transform.rotation);
-                        } else {
+                            if (GlobalEffectBank.instance.effectAlienShieldFail) {
+                                Instantiate(GlobalEffectBank.instance.effectAlienShieldFail, player.galaxyShield.transform.position, player.galaxyShield.transform.rotation);
+                            }
+                        } else if (GlobalEffectBank.instance.effectGalaxyShieldFail) {
                             Instantiate(GlobalEffectBank.instance.effectGalaxyShieldFail, player.galaxyShield.transform.position, player.galaxyShield.transform.rotation);
                         }
                         player.galaxyShield.SetActive(false);

@@ -31,14 +31,16 @@ public class GUITextrureAnimation : MonoBehaviour {
 	void Update () {
 		// The countdown must go below zero, not just reach it, so each frame lasts a little over
 		// interval.
-		if(cool < 0f) {
+		if(cool < 0f && length > 0) {
 			cool = interval;
-			textures[currentIndex].enabled = false;
+			if(textures[currentIndex] != null)
+				textures[currentIndex].enabled = false;
 			currentIndex++;
 			if(currentIndex >= length) {
 				currentIndex = 0;
 			}
-			textures[currentIndex].enabled = true;
+			if(textures[currentIndex] != null)
+				textures[currentIndex].enabled = true;
 		} else {
 			cool -= Time.deltaTime;
 		}

@@ -164,10 +164,13 @@ public class GameManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Loading is finished here, so the manager re-enables itself after LoadScene disabled it; only
-	/// levels 3, 4 and 6 keep network play on.
+	/// Loading is finished here, so the manager reopens the network queue through LoadScene and
+	/// re-enables itself after LoadScene disabled it; only levels 3, 4 and 6 keep network play on.
 	/// </summary>
 	void OnLevelWasLoaded( int level ) {
+		if( state == GameState.GAMESTATE_LOADING ) {
+			LoadScene( level );
+		}
 		enabled = true; // enable game manager again.
 		state = GameState.GAMESTATE_READY;
 
@@ -184,8 +187,9 @@ public class GameManager : MonoBehaviour
 	private float timeSpeedBackup = 1.0f; // Speed of time backup.
 
 	/// <summary>
-	/// Returns true only when this call starts a load; a call made while already LOADING just
-	/// reopens the network queue and notifies objects, and returns false.
+	/// Returns true only when this call starts a load, and leaves the network queue closed until the
+	/// level is in; a call made while already LOADING just reopens the network queue and notifies
+	/// objects, and returns false.
 	/// </summary>
 	public bool LoadScene( int levelPrefix ) {
 		Debug.Log( "GameManaer : LoadScene : " + levelPrefix + " at state = " + state );
@@ -201,15 +205,6 @@ public class GameManager : MonoBehaviour
 
 			enabled = false;
 			Application.LoadLevel( levelPrefix );
-			// Reset network's message queue and sending message.
-			Network.isMessageQueueRunning = true;
-			Network.SetSendingEnabled( 0, true );
-			// Notify our other game objects that we've loaded the level!
-			GameObject[] allGameObjects;
-			allGameObjects = (GameObject[])FindObjectsOfType( typeof( GameObject ) );
-			foreach( GameObject go in allGameObjects ) {
-				go.SendMessage( "OnNetworkLoadedLevel", SendMessageOptions.DontRequireReceiver );
-			}
 			return true;
 		} else {	// if this is on messageing about loading scene, just continue
 			Network.isMessageQueueRunning = true;

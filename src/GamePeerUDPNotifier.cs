@@ -145,6 +145,9 @@ public class GamePeerUDPNotifier : MonoBehaviour
 		if(isStarted)
 		{
 			this.StopSending();
+			// The loops end now, not at their next wait, so a StartMonitor right after runs only
+			// its own.
+			StopAllCoroutines();
 
 			isStarted = false;
 			isReceiving = false;
@@ -375,7 +378,7 @@ public class GamePeerUDPNotifier : MonoBehaviour
 
 		for(int i=0, n=myChars.Length; i<n; i++)
 		{
-			if(myChars[i] != otherChars[i])
+			if(myChars[i] == otherChars[i])
 			{
 				continue;
 			}

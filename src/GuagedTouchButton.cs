@@ -46,10 +46,10 @@ public class GuagedTouchButton : TouchButton
 		coverTexture.filterMode = FilterMode.Bilinear;
 		coverTexture.wrapMode = TextureWrapMode.Clamp;
 
+		twoPi = Mathf.PI * 2f;
+
 		// Starts fully cleared so nothing is drawn until the gauge drops below 1.
 		FillClockWise(1f);
-
-		twoPi = Mathf.PI * 2f;
 
 		tmpCoverColor = coverColor;
 	}

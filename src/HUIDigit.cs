@@ -54,6 +54,10 @@ public class HUIDigit : MonoBehaviour {
 			digit = 0;
 
 		if(this.digit != digit) {
+			// Calling Show again mid-flip ends that flip and hides the face it was turning away.
+			StopAllCoroutines();
+			if(previous != this.digit)
+				number[previous].SetActive(false);
 			previous = this.digit;
 			this.digit = digit;
 
@@ -61,8 +65,6 @@ public class HUIDigit : MonoBehaviour {
 			number[digit].transform.rotation = fliped;
 			number[digit].SetActive(true);
 
-			// Calling Show again mid-flip starts a second Flip while the first still runs, both
-			// moving the same faces.
 			StartCoroutine(Flip());
 		}
 	}

@@ -8,9 +8,9 @@ public class HUIOnOffSwitch : HUIButton
 	{
 		base.Start();
 		
-		// Runs after base.Start, so the on/off feedback sounds are cleared for this switch.
+		// Runs after base.Start, so the off feedback sound is cleared for this switch; the on sound
+		// is the one its owner gives it.
 		clickOffSound = null;
-		clickOnSound = null;
 		isToggle = true;
 	}
 }

@@ -132,8 +132,7 @@ public class HUIQuitBanner : MonoBehaviour {
 		GameManager.instance.ResumeGame();
 	}
 	public void QuitClicked() {
-		// Quit releases the resume button, not a quit one.
-		settingAndQuitPopUpBase.resume.ReleaseButton();
+		settingAndQuitPopUpBase.quit.ReleaseButton();
 		GUIRoot.instance.HideQuit();
 		// 유니티 버그가 있다. OnDisable에서 Activate을 포함한 활성화 작업을 할 경우가 있는데
 		// 이때 버튼이 컴파일되지 않는 증상이 있다. activeSelf이 어떠냐에 따라서 달라지는 것 같다.

@@ -38,6 +38,7 @@ public class JukeBox : MonoBehaviour {
 		}
 
 		audio.loop = true;
+		StartCoroutine( PlayingStateUpdate() );
 
 		soundeManager = SoundManager.instance;
 
@@ -166,7 +167,10 @@ public class JukeBox : MonoBehaviour {
 				audio.volume = Mathf.Lerp( audio.volume, 0.0f, phase );
 			}
 			audio.Stop();
-			audio.clip = null;
+			// A track asked for during the fade keeps its clip for the fade-in waiting on this one.
+			if( !currentPlaying ) {
+				audio.clip = null;
+			}
 			audio.volume = SoundManager.instance.bgmVolume;
 		}
 		isFadeOut = false;

@@ -702,13 +702,13 @@ public class NetworkManager : MonoBehaviour {
 
                 yield return new WaitForSeconds( 1.0f );
 
-                // The guard is reset only on this path; if no game is in play it stays set and
-                // later disconnects start no new coroutine.
-                processNetworkDisconnected = false;
-
                 gameManager.LoadScene(1);
             }
         }
+
+        // The guard is reset on every path, so a disconnect while no game is in play does not
+        // leave later disconnects unhandled.
+        processNetworkDisconnected = false;
     }
 
 

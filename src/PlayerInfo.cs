@@ -428,7 +428,7 @@ public class PlayerInfo : MonoBehaviour {
 			}
 		}
 		
-		if( isInPlay && InPlayManager.instance )	InPlayManager.instance.isGameTimeCountGoing	=	true;
+		if( isInPlay && InPlayManager.instance && InPlayManager.instance.isGamePlaying )	InPlayManager.instance.isGameTimeCountGoing	=	true;
 		if( enemy ){	enemy.FeverDefenseStop();	}
 		myJukeBox.StopFeverMusic();
 		// FEVER END Effect
@@ -530,8 +530,8 @@ public class PlayerInfo : MonoBehaviour {
 	}
 	void	BuildUpPlayer(){
 		if( baseAnimationBody != null){			
-			myBall.transform.parent		=	transform;
 			if( isInPlay ){
+				myBall.transform.parent		=	transform;
 				mySpaceShip.transform.parent= transform;
 			}
 			// Bodies from an earlier build are removed by name first, so repeated builds do not

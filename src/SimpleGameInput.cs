@@ -108,10 +108,12 @@ public class SimpleGameInput : InputManager
 						current.y = 0.0f;
 						int touchCountLength = Input.touchCount;
 						// A touch counts as soon as it lies outside any one rect. ignore stays
-						// true only if every touch is inside every rect.
+						// true only if every touch is inside every rect. The position is the
+						// average of the touches that count.
 						ignore = (ignoreLength > 0);
 						if (ignore)
 						{
+							int counted = 0;
 							for (int i = 0; i < touchCountLength; ++i)
 							{
 								for (int j = 0; j < ignoreLength; ++j)
@@ -122,11 +124,15 @@ public class SimpleGameInput : InputManager
 										ignore = false;
 										current.x += Input.touches[i].position.x;
 										current.y += Input.touches[i].position.y;
+										counted++;
 										break;
 									}
 								}
-								current.x /= touchCountLength;
-								current.y /= touchCountLength;
+							}
+							if (counted > 0)
+							{
+								current.x /= counted;
+								current.y /= counted;
 							}
 						}
 						else

@@ -39,10 +39,14 @@ public class SoundManager : MonoBehaviour
 
 	public void Mute() {
 		mute = true;
-		bgmAudio.mute = true;
+		if(bgmAudio) {
+			bgmAudio.mute = true;
+		}
 		int numMax=sfxAudio.Length;
 		for(int num=0;num<numMax;num++) {
-			sfxAudio[ num ].mute = true;
+			if(sfxAudio[ num ]) {
+				sfxAudio[ num ].mute = true;
+			}
 		}
 	}
 

@@ -91,17 +91,17 @@ public class SpaceShip : MonoBehaviour
 	// Effects
         if (player.isFever)
         {
-            if (effectBank.effectBallCharacterHit)
+            if (effectBank.effectCharacterHitFever)
             {
-                GameObject effect = (GameObject)Instantiate(effectBank.effectBallCharacterHit, position, player.transform.rotation);
+                GameObject effect = (GameObject)Instantiate(effectBank.effectCharacterHitFever, position, player.transform.rotation);
                 Destroy(effect, effectTime);
             }
         }
         else
         {
-            if (effectBank.effectCharacterHitFever)
+            if (effectBank.effectBallCharacterHit)
             {
-                GameObject effect = (GameObject)Instantiate(effectBank.effectCharacterHitFever, position, player.transform.rotation);
+                GameObject effect = (GameObject)Instantiate(effectBank.effectBallCharacterHit, position, player.transform.rotation);
                 Destroy(effect, effectTime);
             }
         }

@@ -55,8 +55,8 @@ public class SplitViewControl : MonoBehaviour
     {
         if (state != previousState)
         {
-            previousState = state;
             SetSplit(state, 1.0f);
+            previousState = state;
         }
     }
 

@@ -70,13 +70,13 @@ public class TouchButton : Button
 		}
 
 		// A held key wins over touch and mouse, and returning skips the pointer checks this frame.
+		// Otherwise the button is released only where no pointer presses it, so a held press
+		// counts once.
 		if(Input.GetKey(assignedKey) || Input.GetKey(secondaryKey))
 		{
 			PressButton();
 			return;
 		}
-		else
-			ReleaseButton();
 
 		if(Application.platform == RuntimePlatform.Android)
 		{
@@ -88,8 +88,8 @@ public class TouchButton : Button
 			}
 			else
 			{
-				// Any touch inside the rect presses; touches outside do not release, since the key
-				// branch above already released this frame.
+				// Any touch inside the rect presses; with none inside, the button is released.
+				bool touched = false;
 				for(int i = 0; i < touchCount; i++)
 				{
 					Touch touch = Input.GetTouch(i);
@@ -98,8 +98,11 @@ public class TouchButton : Button
 					if(buttonRect.Contains(touch.position))
 					{
 						PressButton();
+						touched = true;
 					}
 				}
+				if(!touched)
+					ReleaseButton();
 			}
 		}
 		else
@@ -112,6 +115,8 @@ public class TouchButton : Button
 				{
 					PressButton();
 				}
+				else
+					ReleaseButton();
 			}
 			else if(pressed)
 			{

@@ -243,8 +243,8 @@ public class WheelInputControl : MonoBehaviour
 			{
 				// The fling decays by resistance*speed*dt each step, and the clamp keeps it from
 				// crossing zero. Speed 5, resistance 1, dt 0.02 gives 4.9.
-				wheel.phase += phaseSpeed * Time.fixedDeltaTime;
 				phaseSpeed = Mathf.Clamp(phaseSpeed, -maxSpeed, maxSpeed);
+				wheel.phase += phaseSpeed * Time.fixedDeltaTime;
 				if (phaseSpeed > 0)
 				{
 					phaseSpeed -= Mathf.Clamp(resistance * phaseSpeed * Time.fixedDeltaTime, 0, phaseSpeed);

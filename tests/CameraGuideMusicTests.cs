@@ -112,6 +112,8 @@ public class CameraGuideMusicTests
 
 		control.SetView(near, 0);
 		AssertPose(left.myCamera, near.transform.localPosition, 10, 0, 30);
+		right.cameraControl.SetView(side, 0);
+		AssertPose(right.myCamera, new Vector3(-5, 2, 0), 10, 90, 45);
 		control.SetView(far, 4, true, right);
 		control.SetView(side, 4, false, left);
 		control.Unlock(left);
@@ -126,9 +128,11 @@ public class CameraGuideMusicTests
 		control.SetView(side, 4, false, right);
 		control.Unlock(right);
 		Assert.True(control.isLocked);
-		control.Unlock(left);
 		Host.Run(0.3f);
 		AssertPose(left.myCamera, far.transform.localPosition, 10, 0, 70);
+		control.Unlock(left);
+		Host.Run(0.3f);
+		AssertPose(left.myCamera, near.transform.localPosition, 10, 0, 30);
 		control.SetView(near, 4, true, right);
 		control.SetView(side, 4, true, left);
 		control.Unlock(left);
@@ -147,6 +151,20 @@ public class CameraGuideMusicTests
 		Host.Run(0.3f);
 		Assert.Equal(new Rect(0, 0, 0.5f, 1), left.myCamera.rect);
 		Assert.True(left.myCamera.enabled && right.myCamera.enabled);
+		split.SetSplit(SplitViewControl.SplitState.SHOW_RIGHT, 4, true, right);
+		split.SetSplit(SplitViewControl.SplitState.SHOW_LEFT, 4, true, left);
+		split.SetSplit(SplitViewControl.SplitState.SHOW_BOTH, 4, true, right);
+		split.Unlock(right);
+		split.Unlock(right);
+		Assert.Same(left, split.lockOwner);
+		split.Unlock(left);
+		Assert.False(split.isLocked);
+
+		split.splitControl.enabled = true;
+		split.splitControl.state = SplitViewControl.SplitState.SHOW_RIGHT;
+		Host.Run(1.1f);
+		Assert.Equal(new Rect(0, 0, 1, 1), right.myCamera.rect);
+		Assert.False(left.myCamera.enabled);
 
 		Rect half = new Rect(0.5f, 0, 0.5f, 1);
 		Assert.Equal(0.2f, CameraWork.RectLerp(half, new Rect(0.8f, 0, 0.5f, 1), 1).width, 5);
@@ -304,6 +322,9 @@ public class CameraGuideMusicTests
 		disk.Hide();
 		Host.Run(0.25f);
 		Assert.Equal(1.5f, disk.showSlideUp.localPosition.y, 4);
+		disk.Show(InputManager.InputState.UP);
+		Host.Run(0.25f);
+		Assert.Equal(2, disk.showSlideUp.localPosition.y);
 	}
 
 	/// Loads the level and follows the music until it plays the clip at the volume; returns the lowest volume heard.
@@ -339,6 +360,10 @@ public class CameraGuideMusicTests
 		Assert.True(SoundManager.instance.SetBGMVolume(0.5f));
 		Assert.Equal(0.5f, music.volume);
 		Assert.Equal(0, Music(GlobalDictionary.LobbyLoadLevel, bank.soundLobbyBGM, 0.5f), 1);
+		JukeBox.instance.StopMusic(1);
+		Host.Run(0.1f);
+		JukeBox.instance.PlayMusic(bank.soundResultBGM, 1);
+		Assert.Equal(0, Music(-1, bank.soundResultBGM, 0.5f), 1);
 
 		JukeBox.instance.StopMusic(1);
 		float fading = Time.time;

@@ -177,6 +177,11 @@ public class LanTests : IDisposable
 	public void AnOpponentLeavingMidMatchPausesTheOtherWithThePopUpAndSendsItToTheLobby()
 	{
 		Meet();
+		// b plays by itself; once its ball flies, a's side plays by itself too and always catches, and b learns of the catch.
+		b.Do(() => GameManager.instance.localUser.autoComboMode = true);
+		Assert.True(Both(3f, () => GameManager.instance.leftPlayer.counterSystem.HavingBall()));
+		a.Do(() => GameManager.instance.localUser.autoComboMode = GameManager.instance.localUser.counterSystem.debugAlwaysCounter = true);
+		Assert.True(Both(2f, () => GameManager.instance.leftPlayer.counterCount == 1));
 		Both(0.5f);
 		Assert.True(b.Do(() => GameManager.instance.LoadScene(1)));     // the quit banner's quit
 		Func<string> state = () => Application.loadedLevel + " " + GameManager.instance.state + " " + (GUIRoot.instance.popUp.isShowing ? GUIRoot.instance.popUp.text.text.Replace('\n', ' ') : "");
@@ -187,6 +192,24 @@ public class LanTests : IDisposable
 		Assert.True(Both(1.2f, () => Application.loadedLevel == 1));
 		Assert.Equal(NetworkPeerType.Disconnected, a.Do(() => Network.peerType));
 		Assert.Equal(0, a.Do(() => Host.exceptions.Count) + b.Do(() => Host.exceptions.Count));
+	}
+
+	[Fact]
+	public void TheNotifierStoppedAndStartedWithinAPeriodSendsOncePerPeriod()
+	{
+		StartTests.Start(RuntimePlatform.Android);
+		GamePeerUDPNotifier notifier = new GameObject("Notifier").AddComponent<GamePeerUDPNotifier>();
+		notifier.gameName = "Soccer Combo";
+		notifier.sendingPeriod = 0.5f;
+		notifier.SetGamePeerListener((address, guid, message) => { });
+		notifier.StartMonitor();
+		notifier.SendPeerMessage("Connect to me baby.");
+		Host.Run(0.2f);
+		notifier.StopMonitor();
+		notifier.StartMonitor();
+		notifier.SendPeerMessage("Connect to me baby.");
+		Host.Run(0.9f);
+		Assert.Equal(1, notifier.sendCount);
 	}
 
 	[Fact]

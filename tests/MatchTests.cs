@@ -141,6 +141,13 @@ public class MatchTests
 		Assert.Equal(0, left.comboCount);
 		Assert.Equal(5, left.totalComboCount);
 		Assert.Equal(1130, left.scoreEarn);
+
+		// A second finger resting inside an ignored area leaves the position to the first.
+		input.ignoreArea = new[] { new Rect(0, 0, 200, 200) };
+		Host.Touch(1, new Vector2(100, 100), TouchPhase.Began);
+		Host.Touch(0, new Vector2(640, 360), TouchPhase.Began);
+		Host.Run(0.05f);
+		Assert.Equal(new Vector2(0.5f, 0.5f), input.current);
 		Assert.Empty(Host.exceptions);
 	}
 
@@ -216,9 +223,13 @@ public class MatchTests
 			ball.GetComponent<BallAttack>().Shoot(GameManager.instance.GetTheOther(owner).mySpaceShip.transform, speed, 2, owner, 0, true);
 			return ball.GetComponent<BallAttack>();
 		};
+		BallAttack held = ((GameObject)Object.Instantiate(right.myBall.physicsBallPrefab, new Vector3(8, 1, 6), Quaternion.identity)).GetComponent<BallAttack>();
+		held.Shoot(left.mySpaceShip.transform, 5, 2, right, 0, true);
+		Assert.True(left.counterSystem.CheckBall(held));
 		BallAttack a = fire(left, -3, 15), b = fire(right, 3, 15);
 		Assert.True(Host.RunUntil(() => !a.enabled, 0.5f));
 		Assert.False(b.enabled);
+		Assert.True(left.counterSystem.CheckBall(held) && m.counterButtonLeft.IsActive());
 		Assert.True(Mathf.Abs(a.transform.position.x) < 0.5f && GameObject.Find("effectBallCrash(Clone)") != null);
 		Assert.Contains(GlobalSoundBank.instance.soundBallCrash, left.sfxPlayer.audio.played);
 		Host.Run(0.55f);
@@ -262,6 +273,12 @@ public class MatchTests
 		Assert.True(!left.isFeverDefense && left.galaxyShield == null && right.fever == 0f && m.isGameTimeCountGoing);
 		Assert.True(left.comboSystem.currentState == left.comboSystem.root && left.myBall.animationBall.renderer.enabled);
 		Assert.True(Host.RunUntil(() => JukeBox.instance.audio.clip == GlobalSoundBank.instance.soundInPlayBGM, 1f));
+
+		// The CPU defends in auto mode on Defense, which has no children to pick from.
+		right.isOneWayMode = false;
+		left.FeverUp(100);
+		Assert.True(Host.RunUntil(() => right.comboSystem.currentState == right.feverDefenseRoot, 5f));
+		Host.Run(0.5f);
 		Assert.Empty(Host.exceptions);
 	}
 }

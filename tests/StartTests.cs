@@ -82,8 +82,10 @@ public class StartTests
 		GameManager game = GameManager.instance;
 		game.RestartGame();
 		game.RestartGame();
+		Assert.False(Network.isMessageQueueRunning);
 		Host.Frame();
 		Assert.Equal(2, Application.loadedLevel);
+		Assert.True(Network.isMessageQueueRunning);
 		game.isNetworkPlay = true;
 		game.RestartGame();
 		Host.Frame();

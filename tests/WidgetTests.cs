@@ -128,6 +128,13 @@ public class WidgetTests
 		info.setUpNow = true;
 		Host.Frame();
 		Assert.True(info.comboIndicator == three && info.myBall.transform.parent == main.ball && info.animationBody.sampled == 2);
+
+		// An instance off play (a preview) needs no ball.
+		info.isInPlay = false;
+		info.myBall = null;
+		info.buildNow = true;
+		Host.Frame();
+		Assert.True(info.animationBody != main.GetComponent<Animation>() && info.animationBody.name == "Animation Body");
 		Assert.Empty(Host.exceptions);
 	}
 
@@ -204,6 +211,7 @@ public class WidgetTests
 		Host.Mouse(new Vector2(Screen.width / 2, Screen.height / 2));
 		Host.Frame();
 		Assert.True(button.pressed && button.pressedImg.gameObject.activeSelf);
+		Host.Run(0.05f);
 		Host.Mouse(new Vector2(Screen.width / 2, Screen.height / 2), 0, false);
 		Host.Frame();
 		Assert.True(!button.pressed && button.buttonImg.gameObject.activeSelf && button.pressCount == 1 && button.releaseCount == 1);
@@ -282,6 +290,10 @@ public class WidgetTests
 		digit.Show(12);
 		Assert.Equal(0, digit.getDigit());
 		Assert.True(digit.number[0].activeSelf);
+		Host.Run(0.05f);
+		digit.Show(7);
+		Host.Run(0.2f);
+		Assert.Equal(new[] { digit.number[7] }, digit.number.Where(n => n.activeSelf));
 	}
 
 	[Fact]
