@@ -223,8 +223,8 @@ public class MatchTests
 			ball.GetComponent<BallAttack>().Shoot(GameManager.instance.GetTheOther(owner).mySpaceShip.transform, speed, 2, owner, 0, true);
 			return ball.GetComponent<BallAttack>();
 		};
-		BallAttack held = ((GameObject)Object.Instantiate(right.myBall.physicsBallPrefab, new Vector3(8, 1, 6), Quaternion.identity)).GetComponent<BallAttack>();
-		held.Shoot(left.mySpaceShip.transform, 5, 2, right, 0, true);
+		BallAttack held = fire(right, 8, 5);
+		held.transform.position = new Vector3(8, 1, 6);
 		Assert.True(left.counterSystem.CheckBall(held));
 		BallAttack a = fire(left, -3, 15), b = fire(right, 3, 15);
 		Assert.True(Host.RunUntil(() => !a.enabled, 0.5f));
