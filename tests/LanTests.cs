@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using com.quavilor.renlavex;
 using UnityEngine;
 using Xunit;
@@ -210,6 +211,26 @@ public class LanTests : IDisposable
 		notifier.SendPeerMessage("Connect to me baby.");
 		Host.Run(0.9f);
 		Assert.Equal(1, notifier.sendCount);
+	}
+
+	[Fact]
+	public void APlayerLeavingBeforeTheMatchPlaysLeavesTheNextLeavingHandled()
+	{
+		InPlayManager inPlay = MatchFixture.Match();
+		Host.SetPlatform(RuntimePlatform.Android);      // no group play: the manager opens nothing
+		GameObject net = FirstScene.Node("Network Manager", null);
+		net.AddComponent<GamePeerUDPNotifier>();
+		NetworkManager manager = net.AddComponent<NetworkManager>();
+		net.SetActive(true);
+		Host.Frame();
+		// Unity's callback for a player who leaves: first while the match is not yet playing, then while it plays.
+		Action leave = () => typeof(NetworkManager).GetMethod("OnPlayerDisconnected", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, new object[] { new NetworkPlayer() });
+		leave();
+		Host.Run(1.1f);
+		Assert.False(inPlay.isGamePlaying);
+		Assert.True(Host.RunUntil(() => inPlay.isGamePlaying, 5f));
+		leave();
+		Assert.True(Host.RunUntil(() => Application.loadedLevel == 1, 2.5f));
 	}
 
 	[Fact]
