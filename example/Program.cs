@@ -12,7 +12,7 @@ public static class Program
 		Host.prefsPath = "example.prefs";
 		FirstScene.Build();
 		Host.onLevelLoad = level => Debug.Log("Host : scene " + level + " loaded");
-		bool lobby = Host.RunUntil(() => Application.loadedLevel == 1, 10f);
+		bool lobby = Host.RunUntil(() => Application.loadedLevel == GlobalDictionary.LobbyLoadLevel, 10f);
 		Debug.Log("Host : after " + Time.time.ToString("F2") + " s the loaded level is " + Application.loadedLevel + ", game state " + GameManager.instance.state);
 		return lobby && Host.exceptions.Count == 0 ? 0 : 1;
 	}

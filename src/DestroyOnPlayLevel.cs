@@ -5,8 +5,8 @@ public class DestroyOnPlayLevel : MonoBehaviour {
     void OnLevelWasLoaded(int level)
     {
         // Scenes 2 and 3 remove this object; other loads keep it.
-        if( level == 3 ||
-            level == 2 ){
+        if( level == GlobalDictionary.MultiPlayMatchingLoadLevel ||
+            level == GlobalDictionary.SinglePlayLoadLevel ){
 
             Destroy( gameObject );
         }

@@ -174,7 +174,7 @@ public class GameManager : MonoBehaviour
 		enabled = true; // enable game manager again.
 		state = GameState.GAMESTATE_READY;
 
-		if( level != 3 && level != 4 && level != 6 ) {
+		if( level != GlobalDictionary.MultiPlayMatchingLoadLevel && level != GlobalDictionary.MultiPlayLoadLevel && level != GlobalDictionary.MultiPlayResultLevel ) {
 			isNetworkPlay = false;
 		}
 	}
@@ -334,9 +334,9 @@ public class GameManager : MonoBehaviour
 		Debug.Log( "== RESTART GAME ================" );
 		if( state != GameState.GAMESTATE_LOADING ) {
 			if( isNetworkPlay ) {
-				instance.LoadScene( 3 );
+				instance.LoadScene( GlobalDictionary.MultiPlayMatchingLoadLevel );
 			} else {
-				instance.LoadScene( 2 );
+				instance.LoadScene( GlobalDictionary.SinglePlayLoadLevel );
 			}
 		}
 	}

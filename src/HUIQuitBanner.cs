@@ -51,7 +51,7 @@ public class HUIQuitBanner : MonoBehaviour {
 
 		// Only scenes 2 and 4 get the settings panel; every other scene gets a plain exit
 		// confirmation.
-		if(Application.loadedLevel == 2 || Application.loadedLevel == 4)
+		if(Application.loadedLevel == GlobalDictionary.SinglePlayLoadLevel || Application.loadedLevel == GlobalDictionary.MultiPlayLoadLevel)
 		{
 			settingAndQuitPopUpBase.ShowRestartResumeQuit(string.Empty);
 
@@ -136,7 +136,7 @@ public class HUIQuitBanner : MonoBehaviour {
 		GUIRoot.instance.HideQuit();
 		// 유니티 버그가 있다. OnDisable에서 Activate을 포함한 활성화 작업을 할 경우가 있는데
 		// 이때 버튼이 컴파일되지 않는 증상이 있다. activeSelf이 어떠냐에 따라서 달라지는 것 같다.
-		GameManager.instance.LoadScene(1); // Main으로 이동
+		GameManager.instance.LoadScene(GlobalDictionary.LobbyLoadLevel); // Main으로 이동
 	}
 
 	IEnumerator UpdateSetting()

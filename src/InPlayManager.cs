@@ -119,7 +119,7 @@ public class InPlayManager : MonoBehaviour{
 
 			// In the single-player battle the side the local user does not hold gets auto combo
 			// mode.
-			if(Application.loadedLevel == (int)GlobalDictionary.SinglePlayLoadLevel){
+			if(Application.loadedLevel == GlobalDictionary.SinglePlayLoadLevel){
 				if(gameManager.localPlayerSide == PlayerInfo.PlayerStand.RIGHT_SIDE){
 					rightPlayer.autoComboMode= false;
 					leftPlayer.autoComboMode = true;
@@ -459,7 +459,7 @@ public class InPlayManager : MonoBehaviour{
 				gameManager.rightPlayerResult.isWon = false;
 			}
 		}
-		if(Application.loadedLevel == (int)GlobalDictionary.SinglePlayLoadLevel || Application.loadedLevel == (int)GlobalDictionary.MultiPlayLoadLevel){
+		if(Application.loadedLevel == GlobalDictionary.SinglePlayLoadLevel || Application.loadedLevel == GlobalDictionary.MultiPlayLoadLevel){
 			// isGamePlaying guards against running the end sequence twice, as the timer and a sync
 			// RPC can both call GameOver.
 			if(isGamePlaying){

@@ -50,10 +50,10 @@ public class JukeBox : MonoBehaviour {
 		if( !isFired ) {
 			isFired = true;
 			switch( Application.loadedLevel ) {
-				case 1:
+				case GlobalDictionary.LobbyLoadLevel:
 					PlayMusic( soundBank.soundLobbyBGM, 0.1f );
 					break;
-				case 2:
+				case GlobalDictionary.SinglePlayLoadLevel:
 					PlayMusic( soundBank.soundInPlayBGM, 0.1f );
 					break;
 				default:
@@ -226,23 +226,23 @@ public class JukeBox : MonoBehaviour {
 	public void PlayBGM( int level ) {
 		Debug.Log( "Juke Box : Play BGM : " + level );
 		switch( level ) {
-			case 1:
+			case GlobalDictionary.LobbyLoadLevel:
 				Debug.Log( "Juke Box : Play BGM : LobbyLoadLevel" );
 				PlayMusic( GlobalSoundBank.instance.soundLobbyBGM, 1.0f );
 				break;
-			case 2:
+			case GlobalDictionary.SinglePlayLoadLevel:
 				Debug.Log( "Juke Box : Play BGM : SinglePlayLoadLevel" );
 				PlayMusic( GlobalSoundBank.instance.soundInPlayBGM, 1.0f );
 				break;
-			case 4:
+			case GlobalDictionary.MultiPlayLoadLevel:
 				Debug.Log( "Juke Box : Play BGM : MultiPlayLoadLevel" );
 				PlayMusic( GlobalSoundBank.instance.soundInPlayBGM, 1.0f );
 				break;
-			case 5:
+			case GlobalDictionary.SinglePlayResultLevel:
 				Debug.Log( "Juke Box : Play BGM : SinglePlayResultLevel" );
 				PlayMusic( GlobalSoundBank.instance.soundResultBGM, 1.0f );
 				break;
-			case 6:
+			case GlobalDictionary.MultiPlayResultLevel:
 				Debug.Log( "Juke Box : Play BGM : MultiPlayResultLevel" );
 				PlayMusic( GlobalSoundBank.instance.soundResultBGM, 1.0f );
 				break;

@@ -49,7 +49,7 @@ public class LoadingViewControl : MonoBehaviour
 	{
 		// When shown with dontDestroy set, the view survives loads only into levels 4 and 3. Any
 		// other level destroys it.
-		if(isShowed && dontDestroyUntilNetworkGameStart && level != 4 && level != 3) 
+		if(isShowed && dontDestroyUntilNetworkGameStart && level != GlobalDictionary.MultiPlayLoadLevel && level != GlobalDictionary.MultiPlayMatchingLoadLevel) 
 		{
 			// This Loading View Authorities to be destroyed
 			Destroy( gameObject );

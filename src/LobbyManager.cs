@@ -393,7 +393,7 @@ public class LobbyManager : MonoBehaviour
 		// if the load call reports success.
 		if (GameManager.instance.isNetworkPlay)
 		{
-			if (GameManager.instance.LoadScene(3))
+			if (GameManager.instance.LoadScene(GlobalDictionary.MultiPlayMatchingLoadLevel))
 			{
 				this.enabled = false;
 				Destroy(mainPanel.gameObject);
@@ -401,7 +401,7 @@ public class LobbyManager : MonoBehaviour
 		}
 		else
 		{
-			if (GameManager.instance.LoadScene(2))
+			if (GameManager.instance.LoadScene(GlobalDictionary.SinglePlayLoadLevel))
 			{
 				this.enabled = false;
 				Destroy(mainPanel.gameObject);

@@ -145,7 +145,7 @@ public class MatchingManager : MonoBehaviour {
 
                 // enabled is cleared before loading so buffered RPCs arriving during the load are
                 // ignored by the guards below.
-                gameManager.LoadScene(1);
+                gameManager.LoadScene(GlobalDictionary.LobbyLoadLevel);
             }
         }
 
@@ -182,7 +182,7 @@ public class MatchingManager : MonoBehaviour {
 
         Debug.Log("LoadAfterSec : Load MultiPlayLoadLevel");
 
-        if( GameManager.instance.LoadScene(4) ){
+        if( GameManager.instance.LoadScene(GlobalDictionary.MultiPlayLoadLevel) ){
             Debug.Log("LoadAfterSec : Load MultiPlayLoadLevel : " + gameManager.state);
 
 

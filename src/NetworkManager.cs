@@ -210,15 +210,15 @@ public class NetworkManager : MonoBehaviour {
         // this singleton, so the next scene's copy starts over.
         Network.SetLevelPrefix(0);
 
-        if(  level == 4  ){
+        if(  level == GlobalDictionary.MultiPlayLoadLevel  ){
             isGamePlaying = true;
         }
 
         else{
 		    isGamePlaying = false;
 
-            if( level != 4 && 
-                level != 3 ){
+            if( level != GlobalDictionary.MultiPlayLoadLevel && 
+                level != GlobalDictionary.MultiPlayMatchingLoadLevel ){
                 Network.Disconnect();
 
                 Destroy( gameObject );
@@ -690,8 +690,8 @@ public class NetworkManager : MonoBehaviour {
         if( InPlayManager.instance && InPlayManager.instance.isGamePlaying )
         {
             // IN-GAME and GAME-LOAD
-            if( Application.loadedLevel == 2
-                || Application.loadedLevel == 4 ){
+            if( Application.loadedLevel == GlobalDictionary.SinglePlayLoadLevel
+                || Application.loadedLevel == GlobalDictionary.MultiPlayLoadLevel ){
 
                 gameManager.PauseGame();
 
@@ -702,7 +702,7 @@ public class NetworkManager : MonoBehaviour {
 
                 yield return new WaitForSeconds( 1.0f );
 
-                gameManager.LoadScene(1);
+                gameManager.LoadScene(GlobalDictionary.LobbyLoadLevel);
             }
         }
 

@@ -246,7 +246,7 @@ public class ResultViewManager : MonoBehaviour {
             yield return null;
 
             if( lobbyButton.IsClicked() ) {
-                GameManager.instance.LoadScene( 1 );
+                GameManager.instance.LoadScene( GlobalDictionary.LobbyLoadLevel );
 
                 Destroy( gameObject );
 
@@ -257,11 +257,11 @@ public class ResultViewManager : MonoBehaviour {
                 // Retry goes back to network character selection after a network match and to
                 // single play otherwise.
                 if( gameManager.isNetworkPlay  ){
-                    GameManager.instance.LoadScene( 3 );
+                    GameManager.instance.LoadScene( GlobalDictionary.MultiPlayMatchingLoadLevel );
                 }
 
                 else{
-                    GameManager.instance.LoadScene( 2 );
+                    GameManager.instance.LoadScene( GlobalDictionary.SinglePlayLoadLevel );
                 }
 
                 Destroy( gameObject );

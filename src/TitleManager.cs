@@ -44,7 +44,7 @@ public class TitleManager : MonoBehaviour
         // go to lobby
         // after 5 seconds
         if( timeOut < 0.0f || Input.touchCount > 0 ){
-            GameManager.instance.LoadScene( 1 );
+            GameManager.instance.LoadScene( GlobalDictionary.LobbyLoadLevel );
             enabled = false;
 
             Destroy( gameObject );
