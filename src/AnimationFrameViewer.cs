@@ -26,7 +26,7 @@ public class AnimationFrameViewer : MonoBehaviour {
 
 		// Frame count at 60 fps, rounded up: a 1.0 s clip gives 60 frames, numbered 0 to 59.
 		if( body && bodyAnimationClip ) {
-			maxFrame = Mathf.CeilToInt(body[ "bodyAnimation" ].length / ( 1.0f / 60.0f) );
+			maxFrame = Mathf.CeilToInt(body[ "bodyAnimation" ].length / GlobalDictionary.frameInterval );
 		}
 	}
 
@@ -51,7 +51,7 @@ public class AnimationFrameViewer : MonoBehaviour {
 		    ball.AddClip( ballAnimationClip, "ballAnimation" );
 		}
 
-		maxFrame = Mathf.CeilToInt(body[ "bodyAnimation" ].length / ( 1.0f / 60.0f) );
+		maxFrame = Mathf.CeilToInt(body[ "bodyAnimation" ].length / GlobalDictionary.frameInterval );
 		
 		// Force reset
 		body.Play( "bodyAnimation" );
@@ -78,14 +78,14 @@ public class AnimationFrameViewer : MonoBehaviour {
 			if( ball != null ) {
 				ball[ "ballAnimation" ].normalizedTime = progression;
 			}
-			frame = (int)(body[ "bodyAnimation" ].time / ( 1.0f / 60.0f ));
+			frame = (int)(body[ "bodyAnimation" ].time / GlobalDictionary.frameInterval);
 		} else {
 			if(frame >= maxFrame) {
 				frame = maxFrame - 1;
 			}
-			body[ "bodyAnimation" ].time = frame * ( 1.0f / 60.0f );
+			body[ "bodyAnimation" ].time = frame * GlobalDictionary.frameInterval;
 			if( ball != null ) {
-				ball[ "ballAnimation" ].time = frame * ( 1.0f / 60.0f );
+				ball[ "ballAnimation" ].time = frame * GlobalDictionary.frameInterval;
 			}
 			progression = body[ "bodyAnimation" ].normalizedTime;
 		}

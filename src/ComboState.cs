@@ -189,7 +189,7 @@ public class ComboState : MonoBehaviour {
 		if(endFrame == 0 && comboAnimation != null) {
 			// Derives the last frame from the clip length at 60 frames per second, plus one so the
 			// final pose is reached, e.g. a 1.5 second clip gives endFrame 91.
-			endFrame = (int)(myAnimation[animationName].length / (1f/60f)) + 1;
+			endFrame = (int)(myAnimation[animationName].length / GlobalDictionary.frameInterval) + 1;
 		}
 
 		if(inputFrameMax == 0) {
@@ -217,11 +217,11 @@ public class ComboState : MonoBehaviour {
 
 		// Frames are converted at a fixed 60 per second, independent of the real frame rate, e.g.
 		// frame 30 gives 0.5 seconds.
-		impactTime = impactFrame * (1.0f / 60f);
-		animationStartTime = startFrame * (1.0f / 60f);
-		animationEndTime = endFrame * (1.0f / 60f);
-		shootingTime = shootingFrame * (1.0f / 60f);
-		transitionTime = transitionStartFrame * (1.0f / 60f);
+		impactTime = impactFrame * GlobalDictionary.frameInterval;
+		animationStartTime = startFrame * GlobalDictionary.frameInterval;
+		animationEndTime = endFrame * GlobalDictionary.frameInterval;
+		shootingTime = shootingFrame * GlobalDictionary.frameInterval;
+		transitionTime = transitionStartFrame * GlobalDictionary.frameInterval;
 
 		if(superPose) {
 			int deltaSuperPose = superPoseEndFrame - superPoseStartFrame;
@@ -230,7 +230,7 @@ public class ComboState : MonoBehaviour {
 			if(deltaSuperPose < minSuperPoseFrameInterval) {
 				superPoseStartFrame = superPoseEndFrame - minSuperPoseFrameInterval;
 			}
-			superPoseStartTime = superPoseStartFrame * (1.0f / 60f);
+			superPoseStartTime = superPoseStartFrame * GlobalDictionary.frameInterval;
 		} else {
 			superPoseStartTime = 0;
 		}
@@ -402,7 +402,7 @@ public class ComboState : MonoBehaviour {
 
 		// Frame index relative to the clip, e.g. currentTime 0.25 with startFrame 10 gives frame
 		// 25.
-		currentFrame = (int)(currentTime / (1.0f / 60f)) + startFrame;		
+		currentFrame = (int)(currentTime / GlobalDictionary.frameInterval) + startFrame;		
 
 		if(isShoot) {
 			if(!shootDone) {
@@ -902,16 +902,16 @@ public class ComboState : MonoBehaviour {
 		inputSelected = index;
 
 		player.ComboUp();
-		player.ScoreUp(10);
+		player.ScoreUp(GlobalDictionary.SCORE_COMBO_NORMAL);
 
 		if(gameManager.isNetworkPlay) {
 			if(player.isLocal) {
 				// Fever is sent to all peers including this one, so only the local owner sends it
 				// to avoid counting it twice.
-				player.networkView.RPC("FeverUp", RPCMode.AllBuffered, new object[]{2});
+				player.networkView.RPC("FeverUp", RPCMode.AllBuffered, new object[]{GlobalDictionary.FEVER_NORMAL});
 			}
 		} else {
-			player.FeverUp(2);
+			player.FeverUp(GlobalDictionary.FEVER_NORMAL);
 		}
 
 		if(player.isUser) {
@@ -938,13 +938,13 @@ public class ComboState : MonoBehaviour {
 
 		isImpact = true;
 
-		player.ScoreUp(100);
+		player.ScoreUp(GlobalDictionary.SCORE_COMBO_IMPACT);
 		if(gameManager.isNetworkPlay) {
 			if(player.isLocal) {
-				player.networkView.RPC("FeverUp", RPCMode.AllBuffered, new object[]{2});
+				player.networkView.RPC("FeverUp", RPCMode.AllBuffered, new object[]{GlobalDictionary.FEVER_IMPACT});
 			}
 		} else {
-			player.FeverUp(2);
+			player.FeverUp(GlobalDictionary.FEVER_IMPACT);
 		}
 		player.ImpactCountUp();
 
@@ -1007,22 +1007,22 @@ public class ComboState : MonoBehaviour {
 		
 		// Chains that reach depth 7 or more give the larger shot reward.
 		if(depth < 7) {
-			player.ScoreUp(100);
+			player.ScoreUp(GlobalDictionary.SCORE_COMBO_BONUS_7_UNDER);
 			if(gameManager.isNetworkPlay) {
 				if(player.isLocal) {
-					player.networkView.RPC("FeverUp", RPCMode.AllBuffered, new object[]{5});
+					player.networkView.RPC("FeverUp", RPCMode.AllBuffered, new object[]{GlobalDictionary.FEVER_COMBO_BONUS_7_UNDER});
 				}
 			} else {
-				player.FeverUp(5);
+				player.FeverUp(GlobalDictionary.FEVER_COMBO_BONUS_7_UNDER);
 			}
 		} else {
-			player.ScoreUp(1000);
+			player.ScoreUp(GlobalDictionary.SCORE_COMBO_BONUS_7_OVER);
 			if(gameManager.isNetworkPlay) {
 				if(player.isLocal) {
-					player.networkView.RPC("FeverUp", RPCMode.AllBuffered, new object[]{10});
+					player.networkView.RPC("FeverUp", RPCMode.AllBuffered, new object[]{GlobalDictionary.FEVER_COMBO_BONUS_7_OVER});
 				}
 			} else {
-				player.FeverUp(10);
+				player.FeverUp(GlobalDictionary.FEVER_COMBO_BONUS_7_OVER);
 			}
 		}
 		
