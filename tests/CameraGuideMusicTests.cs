@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// Jobs 11, 12 and 14: camera work, the next-combo guide and the music, on the match of MatchFixture.
+/// Camera work, the next-combo guide and the music, on the match of MatchFixture.
 public class CameraGuideMusicTests
 {
 	static readonly Vector3 idleView = new Vector3(0, 2, -5), upView = new Vector3(1, 2, -4), counterView = new Vector3(3, 2, 0);

@@ -55,7 +55,7 @@ public class LanCopy : MarshalByRefObject
 	public void Stop() { Host.Reset(); }
 }
 
-/// Job 15: two phones meet over Group Play and play a match in step; here two copies of the game on this machine.
+/// Two phones meet over Group Play and play a match in step; here two copies of the game on this machine.
 public class LanTests : IDisposable
 {
 	readonly string folder = Path.Combine(Path.GetTempPath(), "lan-" + Guid.NewGuid().ToString("N"));

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using CharacterType = GlobalDictionary.CharacterType;
 
-/// Jobs 3, 4, 5, 6, 13 and 16: character select, settings, quit banner, single play, result screen, vibration.
+/// Character select, settings, quit banner, single play, result screen, vibration.
 public class LobbyTests
 {
 	// ---- Fixture: the lobby (level 1) and result (levels 5, 6) scenes as the editor would hold them ----
@@ -175,7 +175,7 @@ public class LobbyTests
 	static void Escape() { Host.KeyDown(KeyCode.Escape); Host.Frame(); Host.KeyUp(KeyCode.Escape); Host.Frame(); }
 	static float Alpha(GameObject photo) { return photo.renderer.material.GetColor("_Color").a; }
 
-	// ---- Job 3: character select ----
+	// ---- character select ----
 
 	[Fact]
 	public void MouseDragAndArrowsTurnTheWheelAndCrossFadeThePhoto()
@@ -230,7 +230,7 @@ public class LobbyTests
 		Assert.Empty(Host.exceptions);
 	}
 
-	// ---- Job 4: settings ----
+	// ---- settings ----
 
 	[Fact]
 	public void SettingsChangeVolumesAndVibrationLiveAndTheNextStartLoadsThem()
@@ -288,7 +288,7 @@ public class LobbyTests
 		Assert.Empty(Host.exceptions);
 	}
 
-	// ---- Job 5: quit banner ----
+	// ---- quit banner ----
 
 	[Fact]
 	public void QuitBannerAsksInTheLobbyAndOffersRestartResumeQuitInAMatch()
@@ -339,7 +339,7 @@ public class LobbyTests
 		Assert.Empty(Host.exceptions);
 	}
 
-	// ---- Job 6: single play from the lobby ----
+	// ---- single play from the lobby ----
 
 	[Fact]
 	public void SinglePlaySwitchesTheLobbyOffShowsHintsAndLoadingThenLoadsTheMatch()
@@ -407,7 +407,7 @@ public class LobbyTests
 		Assert.Empty(Host.exceptions);
 	}
 
-	// ---- Job 13: result screen ----
+	// ---- result screen ----
 
 	[Fact]
 	public void ResultCountsUpKeepsTheBestScoreAndGoesToLobbyOrRetry()
@@ -456,7 +456,7 @@ public class LobbyTests
 		Assert.Empty(Host.exceptions);
 	}
 
-	// ---- Job 16: vibration ----
+	// ---- vibration ----
 
 	[Fact]
 	public void VibrationReachesTheDeviceOnlyWhileTheSwitchIsOn()

@@ -4,7 +4,7 @@ using Xunit;
 using Type = GlobalDictionary.CharacterType;
 using In = InputManager.InputState;
 
-/// Jobs 7 to 10: a single-play match, combo input, ball and counter, fever.
+/// A single-play match, combo input, ball and counter, fever.
 public class MatchTests
 {
 	static InPlayManager m;

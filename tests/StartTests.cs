@@ -4,7 +4,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// Jobs 1 and 2: the start and title, and the game state the managers keep.
+/// The start and title, and the game state the managers keep.
 public class StartTests
 {
 	public static void Start(RuntimePlatform platform = RuntimePlatform.LinuxPlayer)

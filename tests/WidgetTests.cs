@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// Jobs 17 and 18: the editor tools, run as the editor runs them (Application.isPlaying false), and the widgets.
+/// The editor tools, run as the editor runs them (Application.isPlaying false), and the widgets.
 public class WidgetTests
 {
 	static void Reset(RuntimePlatform platform = RuntimePlatform.LinuxPlayer) { Host.Reset(platform); Host.echo = false; }
