@@ -626,7 +626,7 @@ public class InPlayManager : MonoBehaviour{
 				GlobalDictionary.CharacterType type = gameManager.leftPlayerType;
 				if(type != GlobalDictionary.CharacterType.Random){
 					Debug.Log("Spawn Left Player : " + type);
-					Network.Instantiate(playerPrefab[(int)GlobalDictionary.GetIndex(type)],
+					Network.Instantiate(playerPrefab[GlobalDictionary.GetIndex(type)],
 					            leftPlayerPosition.position,
 					            leftPlayerPosition.rotation,
 					            0);
@@ -642,7 +642,7 @@ public class InPlayManager : MonoBehaviour{
 				GlobalDictionary.CharacterType type = gameManager.rightPlayerType;
 				if(type != GlobalDictionary.CharacterType.Random){
 					Debug.Log("Spawn Right Player : " + type);
-					Network.Instantiate(playerPrefab[(int)GlobalDictionary.GetIndex(type)],
+					Network.Instantiate(playerPrefab[GlobalDictionary.GetIndex(type)],
 					            rightPlayerPosition.position,
 					            rightPlayerPosition.rotation,
 					            0);
@@ -659,7 +659,7 @@ public class InPlayManager : MonoBehaviour{
 			
 			GlobalDictionary.CharacterType type1 = gameManager.leftPlayerType;
 			if(type1 != GlobalDictionary.CharacterType.Random){
-				playerObj = Instantiate(playerPrefab[(int)GlobalDictionary.GetIndex(type1)],						
+				playerObj = Instantiate(playerPrefab[GlobalDictionary.GetIndex(type1)],						
 			                                      leftPlayerPosition.position,
 			                                      leftPlayerPosition.rotation)as GameObject;
 				// This logs the previous left player, since the field is assigned only after
@@ -679,7 +679,7 @@ public class InPlayManager : MonoBehaviour{
 			
 			GlobalDictionary.CharacterType type2 = gameManager.rightPlayerType;
 			if(type2 != GlobalDictionary.CharacterType.Random){
-				playerObj = Instantiate(playerPrefab[(int)GlobalDictionary.GetIndex(type2)],						
+				playerObj = Instantiate(playerPrefab[GlobalDictionary.GetIndex(type2)],						
 			                                      rightPlayerPosition.position,
 			                                      rightPlayerPosition.rotation)as GameObject;
 				Debug.Log("Spawn Right Player " + rightPlayer);
