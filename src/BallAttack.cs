@@ -143,9 +143,9 @@ public class BallAttack : MonoBehaviour {
             // A non-negative dot product means the two balls travel roughly the same way, so they
             // bounce apart; opposite-facing balls of different owners destroy each other, once: the
             // trigger also reaches the other ball, which is disabled by then.
-            float directionToTarget = Vector3.Dot(targetBall.direction, direction);
+            float directionDot = Vector3.Dot(targetBall.direction, direction);
 
-            if (directionToTarget >= 0)
+            if (directionDot >= 0)
             { //Bump Out
                 Vector3 center = (transform.position + targetBall.transform.position) * 0.5f;
                 Vector3 normalDirection = transform.position - center;

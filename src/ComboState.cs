@@ -333,8 +333,7 @@ public class ComboState : MonoBehaviour {
 					inputState = nodes[oneWayComboSelectedNode].input;
 				}
 			} else if(nodes.Length > 0) {
-				int x = Random.Range(0, nodes.Length);
-				inputState = nodes[x].input;
+				inputState = nodes[Random.Range(0, nodes.Length)].input;
 			}
 		}
 		inputNow = false;
@@ -1058,8 +1057,8 @@ public class ComboState : MonoBehaviour {
 				Instantiate(effectBank.effectBallFeverShoot, ball.transform.position, Quaternion.identity);
 			}
 			if(ball && effectBank.effectBallFeverFly) {
-				GameObject t = (GameObject)Instantiate(effectBank.effectBallFeverFly, ball.transform.position, Quaternion.identity);
-				t.transform.parent = ball.transform;
+				GameObject flyEffect = (GameObject)Instantiate(effectBank.effectBallFeverFly, ball.transform.position, Quaternion.identity);
+				flyEffect.transform.parent = ball.transform;
 			}
 			
 		} else {
@@ -1073,8 +1072,8 @@ public class ComboState : MonoBehaviour {
 				Instantiate(shootEffect, ball.transform.position, Quaternion.identity);
 			}
 			if(ball && effectBank.effectBallFly) {
-				GameObject t = (GameObject)Instantiate(effectBank.effectBallFly, ball.transform.position, Quaternion.identity);
-				t.transform.parent = ball.transform;
+				GameObject flyEffect = (GameObject)Instantiate(effectBank.effectBallFly, ball.transform.position, Quaternion.identity);
+				flyEffect.transform.parent = ball.transform;
 			}
 		}
 		if(player.isLocalUser) {

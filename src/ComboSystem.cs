@@ -213,12 +213,12 @@ public class ComboSystem : MonoBehaviour {
     public ComboState AddCombo(string comboName) {
         root = GetComponent<ComboState>();
 
-        GameObject co = new GameObject();
-        co.transform.parent = transform.parent;
+        GameObject comboObject = new GameObject();
+        comboObject.transform.parent = transform.parent;
 
-        ComboState newCombo = co.AddComponent<ComboState>();
+        ComboState newCombo = comboObject.AddComponent<ComboState>();
 
-        co.name = comboName;
+        comboObject.name = comboName;
         newCombo.name = comboName;
 
         newCombo.player = root.player;

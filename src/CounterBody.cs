@@ -146,13 +146,13 @@ public class CounterBody : MonoBehaviour {
                 phase = 1;
             }
 
-            Vector3 ballPositionDelta = idealBallPosition;
+            Vector3 liftedBallPosition = idealBallPosition;
             // Lifts the ball on an arc that peaks 1.5 units above the target halfway through and
             // comes back to the target at phase 1.
-            ballPositionDelta.y = idealBallPosition.y + (1.5f * Mathf.Sin(phase * Mathf.PI));
+            liftedBallPosition.y = idealBallPosition.y + (1.5f * Mathf.Sin(phase * Mathf.PI));
             // Because the factor is the growing phase, each step moves closer, and at phase 1 the
             // ball lands exactly on the target.
-            ball.transform.position = Vector3.Lerp(ball.transform.position, ballPositionDelta, phase);
+            ball.transform.position = Vector3.Lerp(ball.transform.position, liftedBallPosition, phase);
             transform.position = Vector3.Lerp(transform.position, idealBodyPosition, phase);
 
             yield return new WaitForFixedUpdate();

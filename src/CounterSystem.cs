@@ -266,35 +266,34 @@ public class CounterSystem : MonoBehaviour {
             return;
         }
 
-        BallAttack bastard = BallAttack.GetBall(ballID);
+        BallAttack trappedBall = BallAttack.GetBall(ballID);
         // GetBall is used without a null check, so the ID must refer to a live ball.
-        bool state = bastard.isCounterable;
-        if (state) {
+        if (trappedBall.isCounterable) {
             trappedBallList.AddLast(ballID);
-            DeactiveCounter(bastard);
-            bastard.SetOwner(null);
+            DeactiveCounter(trappedBall);
+            trappedBall.SetOwner(null);
             player.CounterCountUp();
 
             if (gameManager.isNetworkPlay) {
                 if (player.isLocal) {
                     // AllBuffered also reaches peers that join later, and the local copy as well,
                     // so FeverUp is not called directly here.
-                    player.networkView.RPC("FeverUp", RPCMode.AllBuffered, 10);
+                    player.networkView.RPC("FeverUp", RPCMode.AllBuffered, GlobalDictionary.FEVER_COUNT_ATTACK);
                 }
             } else {
-                player.FeverUp(10);
+                player.FeverUp(GlobalDictionary.FEVER_COUNT_ATTACK);
             }
 
             PlayCounterCameraWork();
         } else {
-            DeactiveCounter(bastard);
+            DeactiveCounter(trappedBall);
             player.CounterCountUp();
 
             Debug.Log("DestroyBall : Reason : Defensed");
             InPlayManager.instance.DestroyBall(ballID);
 
             if (GlobalEffectBank.instance.effectCharacterDefense) {
-                Instantiate(GlobalEffectBank.instance.effectCharacterDefense, bastard.transform.position, Quaternion.identity);
+                Instantiate(GlobalEffectBank.instance.effectCharacterDefense, trappedBall.transform.position, Quaternion.identity);
             }
 
             if (player.characterType == GlobalDictionary.CharacterType.ALIEN) {
@@ -330,23 +329,23 @@ public class CounterSystem : MonoBehaviour {
             return;
         }
 
-        BallAttack bastard = BallAttack.GetBall(ballID);
-        if (bastard == null) {
+        BallAttack counteredBall = BallAttack.GetBall(ballID);
+        if (counteredBall == null) {
             return;
         }
 
-        if (bastard.isCounterable) {
+        if (counteredBall.isCounterable) {
             // Disabled so the ball's own update does not move it while the counter body steers it.
-            bastard.enabled = false;
-            bastard.SetOwner(player);
+            counteredBall.enabled = false;
+            counteredBall.SetOwner(player);
 
             GameObject counterBody = player.CreateCounterBody();
-            CounterBody sacramento = (CounterBody)counterBody.GetComponent<CounterBody>();
+            CounterBody counterBodyComponent = counterBody.GetComponent<CounterBody>();
 
-            sacramento.CounterAttack(bastard);
+            counterBodyComponent.CounterAttack(counteredBall);
 
             if (GlobalEffectBank.instance.effectBallCounter) {
-                Instantiate(GlobalEffectBank.instance.effectBallCounter, bastard.transform.position, Quaternion.identity);
+                Instantiate(GlobalEffectBank.instance.effectBallCounter, counteredBall.transform.position, Quaternion.identity);
             }
 
             PlayCounterCameraWork();
@@ -362,13 +361,13 @@ public class CounterSystem : MonoBehaviour {
                 CounterShoot(ballID);
             }
         } else {
-            BallAttack bastard = BallAttack.GetBall(ballID);
-            if (!bastard) {
+            BallAttack hitBall = BallAttack.GetBall(ballID);
+            if (!hitBall) {
                 Debug.LogWarning(player + " :: CounterSystem : Failed to find a ball with id = " + ballID);
             } else {
-                DeactiveCounter(bastard);
+                DeactiveCounter(hitBall);
 
-                if (player.isFeverDefense && !bastard.isCounterable) {
+                if (player.isFeverDefense && !hitBall.isCounterable) {
                     if (player.feverDefenseFail) {
                         player.comboSystem.currentState.ChangeStateTo(player.feverDefenseFail);
                     }
@@ -390,11 +389,11 @@ public class CounterSystem : MonoBehaviour {
                 }
 
                 // A ball this player owns does no harm to them and is not destroyed here.
-                if (bastard.ballOwner != player) {
+                if (hitBall.ballOwner != player) {
                     if (gameManager.isNetworkPlay) {
-                        player.networkView.RPC("Damage", RPCMode.All, amount, bastard.transform.position);
+                        player.networkView.RPC("Damage", RPCMode.All, amount, hitBall.transform.position);
                     } else {
-                        player.Damage(amount, bastard.transform.position);
+                        player.Damage(amount, hitBall.transform.position);
                     }
                     Debug.Log("DestroyBall : Reason : Damaged");
                     InPlayManager.instance.DestroyBall(ballID);

@@ -51,12 +51,12 @@ public class MatchingManager : MonoBehaviour {
         gameManager = GameManager.instance;
 
         // disable other network wait loading view
-        GameObject _nwv = GameObject.Find("Network Loading View");
+        GameObject networkLoadingView = GameObject.Find("Network Loading View");
 
-        if( _nwv ){
+        if( networkLoadingView ){
             Destroy( networkWaiting.gameObject );
 
-            networkWaiting = _nwv.GetComponent<LoadingViewControl>();
+            networkWaiting = networkLoadingView.GetComponent<LoadingViewControl>();
 
             Debug.Log("FOUND :: networkWaiting = " + networkWaiting );
         }

@@ -340,16 +340,16 @@ public class NetworkManager : MonoBehaviour {
 
     void StartNotificaion()
     {
-        string wan = "NotifyMe:#:" + gameManager.userName;
-        gamePeerMonitor.SendPeerMessage( wan );
+        string notifyMessage = "NotifyMe:#:" + gameManager.userName;
+        gamePeerMonitor.SendPeerMessage( notifyMessage );
 
 	    state = NetworkManagerState.INTRODUCING_MYSELF;
     }
 
     void StopNotificaion()
     {
-        string wan = "NotifyMe:#:" + gameManager.userName;
-        gamePeerMonitor.StopSendingPeerMessage( wan );
+        string notifyMessage = "NotifyMe:#:" + gameManager.userName;
+        gamePeerMonitor.StopSendingPeerMessage( notifyMessage );
     }
 
 

@@ -74,10 +74,10 @@ public class NextComboIndicator : MonoBehaviour
             isShowing = false;
         }
 
-        int lastNodeIndex = state.nodes.Length;
+        int nodeCount = state.nodes.Length;
 
         //On
-        if (state.inputNow && !isShowing && lastNodeIndex > 0)
+        if (state.inputNow && !isShowing && nodeCount > 0)
         {
             //Animation
             if (myAnimation != null && state.isComboNode && !state.isShoot && state.nodes.Length > 0)
@@ -181,10 +181,10 @@ public class NextComboIndicator : MonoBehaviour
         }
         else
         {
-            int lastNodeIndex = state.nodes.Length;
+            int nodeCount = state.nodes.Length;
             // Otherwise every node's input is lit, so a state with both UP and DOWN nodes shows
             // both prompts.
-            for (int i = 0; i < lastNodeIndex; ++i)
+            for (int i = 0; i < nodeCount; ++i)
             {
                 switch (state.nodes[i].input)
                 {
